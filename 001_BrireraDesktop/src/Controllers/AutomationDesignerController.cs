@@ -1,0 +1,78 @@
+#region Using Directives
+
+using System.ComponentModel;
+using System.IO;
+using System.Windows.Forms;
+using DevExpress.ExpressApp;
+using DevExpress.ExpressApp.Layout;
+using DevExpress.ExpressApp.Model;
+using QuabeRa.Core.Interfaces;
+using QuabeRa.Utils;
+#endregion
+
+namespace Brirera.Desktop.Controllers
+{
+    /// <summary>
+    /// Opens workflow lists in the designer detail view only in designer mode.
+    /// </summary>
+    public class AutomationDesignerController : ViewController
+    {
+        private System.ComponentModel.IContainer components;
+
+        public AutomationDesignerController()
+        {
+            InitializeComponent();
+            // Limited to list views because it sets DetailViewId, which only list views have.
+            TargetViewType = ViewType.ListView;
+        }
+        protected override void OnActivated()
+        {
+            base.OnActivated();
+            var ti = View.ObjectTypeInfo;
+            if (ti.Name == "BusinessObjectWorkflow" || ti.Name == "ScheduledWorkflow")
+            {
+                bool isTestMode = TypeRepository.GetItem<IApplication>().IsTestMode();
+                // Same designer-mode rule as the other workflow controllers: test mode and no
+                // brander.xml.
+                if (isTestMode) isTestMode = !File.Exists(Path.Combine(System.Windows.Forms.Application.StartupPath, "brander.xml"));
+
+                if (ti.Name == "BusinessObjectWorkflow")
+                {
+                    // Picks which detail view opens from the list; the designer variant is chosen
+                    // only in designer mode.
+                    if (isTestMode) ((ListView)View).DetailViewId = "BusinessObjectWorkflow_DetailView_Designer";
+                    else ((ListView)View).DetailViewId = "BusinessObjectWorkflow_DetailView";
+                }
+                else if (ti.Name == "ScheduledWorkflow")
+                {
+                    if (isTestMode) ((ListView)View).DetailViewId = "ScheduledWorkflow_DetailView_Designer";
+                    else ((ListView)View).DetailViewId = "ScheduledWorkflow_DetailView";
+                }
+            }
+        }
+
+        protected override void OnViewControlsCreated()
+        {
+            base.OnViewControlsCreated();
+        }
+        protected override void OnDeactivated()
+        {
+            base.OnDeactivated();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && components != null)
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            this.components = new System.ComponentModel.Container();
+        }
+
+    }
+}

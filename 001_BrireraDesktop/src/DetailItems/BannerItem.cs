@@ -1,0 +1,69 @@
+using DevExpress.ExpressApp.DC;
+using DevExpress.ExpressApp.Editors;
+using DevExpress.ExpressApp.Model;
+using DevExpress.ExpressApp.Security;
+using DevExpress.ExpressApp.Xpo;
+using DevExpress.Xpo;
+using Brirera.Desktop.Controls;
+using System;
+using System.Windows.Forms;
+using QuabeRa.Core.BusinessObjects;
+using QuabeRa.Core.Helpers;
+using QuabeRa.Core.Interfaces;
+using QuabeRa.Utils;
+
+namespace Brirera.Desktop.DetailItems
+{
+	public abstract class BannerItem : ViewItem
+	{
+		private Timer bannerTimer;
+		private BannerControl banner;
+
+		private int count;
+
+		private XPCollection<StaticImageObject> _images;
+
+		public BannerItem(IModelViewItem info, Type classType) : base(classType, info.Id) { }
+
+		public XPCollection<StaticImageObject> Images
+		{
+			get { return _images; }
+			set { _images = value; }	
+		}
+
+		protected void SetBanner()
+		{
+			bannerTimer = new Timer();
+			// 7000 ms, so the image changes every 7 seconds.
+			bannerTimer.Interval = 7000;
+			// Enabled = true already starts the timer here, before any control exists.
+			bannerTimer.Enabled = true;
+			bannerTimer.Tick += new EventHandler(bannerTimer_Tick);
+		}
+
+		void bannerTimer_Tick(object sender, EventArgs e)
+		{
+			SetBannerImage();
+		}
+
+		void SetBannerImage()
+		{
+			// count wraps to 0 after the last image; with 3 images it cycles 0, 1, 2, 0.
+			if (count == Images.Count - 1)	
+				count = 0;
+			else 
+				count++;
+			// Ticks before the control is created only advance count.
+			if(banner != null)
+				banner.SetBanner(Images[count]);
+		}
+
+		protected override object CreateControlCore()
+		{
+			banner = new BannerControl();
+			banner.SetBanner(Images[count]);
+			bannerTimer.Start();
+			return banner;
+		}
+	}
+}

@@ -1,0 +1,11 @@
+using DevExpress.ExpressApp.Model;
+using DevExpress.ExpressApp.Model.NodeGenerators;
+namespace Brirera.Desktop.DetailItems
+{
+	/// <summary>
+	/// Updater bound to the detail-view items generator.
+	/// </summary>
+	public class BrowserDetailViewGeneratorUpdater : ModelNodesGeneratorUpdater<ModelDetailViewItemsNodesGenerator>
+	{
+	}
+}

@@ -1,0 +1,5 @@
+namespace Brirera.Desktop.Interfaces {
+    public interface IApplicationModel {
+        void ShowModelEditor();
+    }
+}

@@ -1,0 +1,58 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using DevExpress.ExpressApp;
+using DevExpress.ExpressApp.Model;
+using DevExpress.ExpressApp.Model.NodeGenerators;
+using DevExpress.ExpressApp.SystemModule;
+using DevExpress.Utils;
+using DevExpress.XtraEditors;
+using DevExpress.XtraEditors.Controls;
+using DevExpress.XtraEditors.DXErrorProvider;
+using DevExpress.XtraEditors.Repository;
+using DevExpress.XtraLayout;
+using DevExpress.XtraLayout.Utils;
+using QuabeRa.Core.Enums;
+using QuabeRa.Core.Interfaces;
+using QuabeRa.Utils;
+
+namespace Brirera.Desktop.Model
+{
+	public class NavigationSecurityModelGenerator : ModelNodesGeneratorUpdater<NavigationItemNodeGenerator>
+	{
+		public override void UpdateNode(DevExpress.ExpressApp.Model.Core.ModelNode node)
+		{
+			// Moves My Details, roles and users from Default into a Security group only when the
+			// Security add-on is present and licensed.
+			var oldMdt = ((IModelRootNavigationItems)node).Items["Default"];
+			if (oldMdt != null)
+			{
+				var myDetails = oldMdt.Items["MyDetails"];
+				var role = oldMdt.Items["Role_ListView"];
+				var user = oldMdt.Items["User_ListView"];
+				var addon = TypeRepository.GetItem<ISoftware>().Software.Addons.FirstOrDefault(c => c.Addon == SoftwareComponent.Security);
+				if (addon != null)
+				{
+					if (TypeRepository.GetItem<IVersion>().HasAccess(SoftwareComponent.Security))
+					{
+						var detailNav = ShowNavigationItemController.GenerateNavigationItem(node.Application, new ViewShortcut(myDetails.View.Id, null), "Security");
+						detailNav.ImageName = "TigerMydetail";
+						detailNav.Caption = "My Detail";
+						// Index 0 puts My Detail first in the Security group.
+						detailNav.Index = 0;
+						ShowNavigationItemController.GenerateNavigationItem(node.Application, new ViewShortcut(role.View.Id, null), "Security");
+						ShowNavigationItemController.GenerateNavigationItem(node.Application, new ViewShortcut(user.View.Id, null), "Security");
+					}
+				}
+				// The originals are removed from Default in every case, so without the add-on they
+				// vanish from navigation.
+				if (myDetails != null)
+					myDetails.Remove();
+				if (role != null)
+					role.Remove();
+				if (user != null)
+					user.Remove();
+			}
+		}
+	}
+}

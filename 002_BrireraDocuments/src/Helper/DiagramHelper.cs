@@ -1,0 +1,34 @@
+using Brirera.Documents.BusinessObjects;
+using Brirera.Documents.Forms;
+using DevExpress.ExpressApp;
+using DevExpress.ExpressApp.Win;
+using TigerSoftware.Core.BusinessObjects.SoftwareObject;
+using TigerSoftware.Core.Interfaces;
+using TigerSoftware.Utils;
+
+namespace Brirera.Documents.Helper
+{
+    public class DiagramHelper
+    {
+        /// <summary>
+        /// Opens the diagram in a new form that uses the given object space, so commits from that
+        /// window go through that space only.
+        /// </summary>
+        public static void ShowDesigner(IObjectSpace os, BrireraDiagramObject data, XafApplication application)
+        {
+            var viewModel = new Brirera.Documents.ViewModels.DiagramViewModel(os);
+            // Setting the parameter before the form receives the view model means the object is in
+            // place before any control is attached.
+            viewModel.Parameter = data;
+            DiagramForm designerForm = new DiagramForm();
+            designerForm.ViewModel = viewModel;
+            // In MDI mode the form becomes a child of the main window; otherwise it opens as a
+            // separate top-level window.
+            if (TypeRepository.GetItem<ISoftware>().Software.SoftwareInterface == SoftwareObject.DocumentInterface.Mdi)
+            {
+                designerForm.MdiParent = (System.Windows.Forms.Form)((WinApplication)application).MainWindow.Template;
+            }
+            designerForm.Show();
+        }
+    }
+}
