@@ -141,6 +141,7 @@ namespace Brirera.Desktop {
 			// Generator updaters run while the application model is built, adjusting navigation,
 			// images and the custom detail view items.
 			updaters.Add(new Model.NavigationSecurityModelGenerator());
+			updaters.Add(new Model.NavigationReportModelGenerator());
 			updaters.Add(new Model.ImageSourceModelGenerator());
 			updaters.Add(new DetailItems.RichTextDetailViewGeneratorUpdater());
 			updaters.Add(new DetailItems.BrowserDetailViewGeneratorUpdater());

@@ -12,16 +12,16 @@ using Brirera.Desktop.Forms;
 using Brirera.Desktop.Services;
 using Brirera.Desktop.Templates;
 using Brirera.Desktop.Views;
-using TigerSoftware.Core;
-using TigerSoftware.Core.Attributes;
-using TigerSoftware.Core.Interfaces;
-using TigerSoftware.Core.Providers;
-using TigerSoftware.Data;
-using TigerSoftware.Data.Providers;
-using TigerSoftware.Utils;
-using TigerSoftware.Utils.Exceptions;
-using TigerSoftware.Utils.Extensions;
-using TigerSoftware.Utils.Interfaces;
+using QuabeRa.Core;
+using QuabeRa.Core.Attributes;
+using QuabeRa.Core.Interfaces;
+using QuabeRa.Core.Providers;
+using QuabeRa.Data;
+using QuabeRa.Data.Providers;
+using QuabeRa.Utils;
+using Brirera.Desktop.Module.Providers;
+using QuabeRa.Utils.Extensions;
+using QuabeRa.Utils.Interfaces;
 using DevExpress.XtraSplashScreen;
 
 namespace Brirera.Desktop
@@ -35,7 +35,7 @@ namespace Brirera.Desktop
         private System.ComponentModel.IContainer components;
         private DevExpress.ExpressApp.SystemModule.SystemModule module1;
         private DevExpress.ExpressApp.Win.SystemModule.SystemWindowsFormsModule module2;
-        private TigerSoftware.Core.CoreModule module3;
+        private QuabeRa.Core.CoreModule module3;
         private BRIRERAWindowsFormsModule module4;
         private DevExpress.ExpressApp.Security.SecurityModule securityModule1;
         /// <summary>
@@ -61,8 +61,8 @@ namespace Brirera.Desktop
         {
             // The local provider is the default provider; the client provider is added after it
             // and wraps the local one, so both work over the same connection.
-            var local = new LocalObjectSpaceProvider(new AutoCreateConnectionDataProvider(DefaultConnectionManager.Instance.Connection.GetConnection()));
-            var client = new TigerObjectSpaceProvider(TypesInfo, null, local);
+            var local = new BrireraPersistentObjectSpaceProvider(new AutoCreateConnectionDataProvider(DefaultConnectionManager.Instance.Connection.GetConnection()));
+            var client = new BrireraMainObjectSpaceProvider(TypesInfo, null, local);
             e.ObjectSpaceProvider = local;
             e.ObjectSpaceProviders.Add(client);
             nonPersistService = new BrireraNonPersistentService();
@@ -78,7 +78,7 @@ namespace Brirera.Desktop
                 // If none is registered, the fallback below hands back the first provider instead.
                 if (objectType.HasAttribute<ApiClassAttribute>())
                 {
-                    var provider = objectSpaceProviders.FirstOrDefault(c => c.GetType() == typeof(TigerObjectSpaceProvider));
+                    var provider = objectSpaceProviders.FirstOrDefault(c => c.GetType() == typeof(BrireraMainObjectSpaceProvider));
                     if (provider != null)
                         newObjectSpace = provider.CreateObjectSpace();
                 } else
@@ -115,7 +115,7 @@ namespace Brirera.Desktop
                 // Modern and Outlook share the Outlook-style main template; every other interface
                 // gets the standard template. The skin and the standard ribbon form style are set
                 // for all of them.
-                if (software.SoftwareInterface == TigerSoftware.Core.BusinessObjects.SoftwareObject.DocumentInterface.Modern|| software.SoftwareInterface == TigerSoftware.Core.BusinessObjects.SoftwareObject.DocumentInterface.Outlook)
+                if (software.SoftwareInterface == QuabeRa.Core.BusinessObjects.SoftwareObject.DocumentInterface.Modern|| software.SoftwareInterface == QuabeRa.Core.BusinessObjects.SoftwareObject.DocumentInterface.Outlook)
                     e.Template = new MainOutlookTemplate();
                 else                                  
                     e.Template = new MainTemplate();
@@ -136,22 +136,22 @@ namespace Brirera.Desktop
             // The configured interface picks the UI type, the root navigation style and the view
             // strategy together. Any value not listed, MultipleTabs among them, falls through to
             // tabbed MDI.
-            if (software.SoftwareInterface == TigerSoftware.Core.BusinessObjects.SoftwareObject.DocumentInterface.MdiWindowss)
+            if (software.SoftwareInterface == QuabeRa.Core.BusinessObjects.SoftwareObject.DocumentInterface.MdiWindowss)
             {
                 options.UIType = DevExpress.ExpressApp.UIType.MultipleWindowSDI;
                 navigatio.RootGroupsStyle = DevExpress.ExpressApp.Win.Templates.Navigation.RootGroupsStyle.Auto;
                 return new BrireraShowInMultipleWindowStrategy(this);
-            } else if (software.SoftwareInterface == TigerSoftware.Core.BusinessObjects.SoftwareObject.DocumentInterface.Sdi)
+            } else if (software.SoftwareInterface == QuabeRa.Core.BusinessObjects.SoftwareObject.DocumentInterface.Sdi)
             {
                 options.UIType = DevExpress.ExpressApp.UIType.SingleWindowSDI;
                 navigatio.RootGroupsStyle = DevExpress.ExpressApp.Win.Templates.Navigation.RootGroupsStyle.Auto;
                 return new BrireraSdiViewStrategy(this);
-            } else if (software.SoftwareInterface == TigerSoftware.Core.BusinessObjects.SoftwareObject.DocumentInterface.Outlook || software.SoftwareInterface == TigerSoftware.Core.BusinessObjects.SoftwareObject.DocumentInterface.Modern)
+            } else if (software.SoftwareInterface == QuabeRa.Core.BusinessObjects.SoftwareObject.DocumentInterface.Outlook || software.SoftwareInterface == QuabeRa.Core.BusinessObjects.SoftwareObject.DocumentInterface.Modern)
             {
                 options.UIType = DevExpress.ExpressApp.UIType.SingleWindowSDI;
                 // Outlook and Modern differ only in navigation style: a list for Outlook, tabs for
                 // Modern.
-                if (software.SoftwareInterface == TigerSoftware.Core.BusinessObjects.SoftwareObject.DocumentInterface.Outlook)
+                if (software.SoftwareInterface == QuabeRa.Core.BusinessObjects.SoftwareObject.DocumentInterface.Outlook)
                     navigatio.RootGroupsStyle = DevExpress.ExpressApp.Win.Templates.Navigation.RootGroupsStyle.List;
                 else
                     navigatio.RootGroupsStyle = DevExpress.ExpressApp.Win.Templates.Navigation.RootGroupsStyle.Tabs;
@@ -354,7 +354,7 @@ namespace Brirera.Desktop
         protected override void OnLoggingOff(DevExpress.ExpressApp.LoggingOffEventArgs args)
         {
             // Only the MultipleTabs interface closes all windows before logging off.
-            if (TypeRepository.GetItem<ISoftware>().Software.SoftwareInterface == TigerSoftware.Core.BusinessObjects.SoftwareObject.DocumentInterface.MultipleTabs)
+            if (TypeRepository.GetItem<ISoftware>().Software.SoftwareInterface == QuabeRa.Core.BusinessObjects.SoftwareObject.DocumentInterface.MultipleTabs)
                 ShowViewStrategy.CloseAllWindows();
             base.OnLoggingOff(args);
         }
@@ -373,7 +373,7 @@ namespace Brirera.Desktop
         {
             module1 = new DevExpress.ExpressApp.SystemModule.SystemModule();
             module2 = new DevExpress.ExpressApp.Win.SystemModule.SystemWindowsFormsModule();
-            module3 = new TigerSoftware.Core.CoreModule();
+            module3 = new QuabeRa.Core.CoreModule();
             module4 = new BRIRERAWindowsFormsModule();
             securityModule1 = new DevExpress.ExpressApp.Security.SecurityModule();
             ((System.ComponentModel.ISupportInitialize)(this)).BeginInit();

@@ -5,7 +5,7 @@ using QuabeRa.Utils;
 namespace Brirera.Desktop.Builder {
     public class ClassAssemblyBuilder {
         public static Assembly GenerateAssembly() {
-            var builder = new DesktopAssemblyBuilder((SoftwareObject)TypeRepository.GetItem<QuabeRa.Core.Interfaces.ISoftware>());
+            var builder = new DesktopAssemblyBuilder(TypeRepository.GetItem<QuabeRa.Core.Interfaces.ISoftware>().Software);
             return builder.BuildAssembly();
         }
 

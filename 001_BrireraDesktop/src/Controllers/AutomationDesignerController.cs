@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.IO;
 using System.Windows.Forms;
 using DevExpress.ExpressApp;
-using DevExpress.ExpressApp.Layout;
 using DevExpress.ExpressApp.Model;
 using QuabeRa.Core.Interfaces;
 using QuabeRa.Utils;
@@ -40,13 +39,13 @@ namespace Brirera.Desktop.Controllers
                 {
                     // Picks which detail view opens from the list; the designer variant is chosen
                     // only in designer mode.
-                    if (isTestMode) ((ListView)View).DetailViewId = "BusinessObjectWorkflow_DetailView_Designer";
-                    else ((ListView)View).DetailViewId = "BusinessObjectWorkflow_DetailView";
+                    if (isTestMode) ((DevExpress.ExpressApp.ListView)View).DetailViewId = "BusinessObjectWorkflow_DetailView_Designer";
+                    else ((DevExpress.ExpressApp.ListView)View).DetailViewId = "BusinessObjectWorkflow_DetailView";
                 }
                 else if (ti.Name == "ScheduledWorkflow")
                 {
-                    if (isTestMode) ((ListView)View).DetailViewId = "ScheduledWorkflow_DetailView_Designer";
-                    else ((ListView)View).DetailViewId = "ScheduledWorkflow_DetailView";
+                    if (isTestMode) ((DevExpress.ExpressApp.ListView)View).DetailViewId = "ScheduledWorkflow_DetailView_Designer";
+                    else ((DevExpress.ExpressApp.ListView)View).DetailViewId = "ScheduledWorkflow_DetailView";
                 }
             }
         }

@@ -10,11 +10,9 @@ using DevExpress.ExpressApp.Xpo;
 using Brirera.Desktop.Helper;
 
 using QuabeRa.Core.Settings;
-using DevExpress.ExpressApp.Win.Utils;
-using QuabeRa.ModuleBase.Interfaces;
+using QuabeRa.Core.Interfaces;
 using DevExpress.ExpressApp.Templates;
 using QuabeRa.Utils;
-using QuabeRa.Utils.Repository;
 
 namespace Brirera.Desktop.Controllers
 {

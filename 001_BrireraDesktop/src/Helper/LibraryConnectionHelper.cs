@@ -2,10 +2,7 @@ using Brirera.Desktop.Module.Configuration;
 
 using QuabeRa.Core.Interfaces;
 using QuabeRa.Data.Interfaces;
-using QuabeRa.Modules.Controls.Services;
-using QuabeRa.ModuleBase.Interfaces;
 using QuabeRa.Utils;
-using QuabeRa.Utils.Repository;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using DevExpress.ExpressApp;

@@ -1,6 +1,6 @@
-using TigerSoftware.Core.Settings;
-using TigerSoftware.Data.Interfaces;
-using TigerSoftware.ModuleBase.Interfaces;
+using QuabeRa.Core.Settings;
+using QuabeRa.Data.Interfaces;
+using QuabeRa.Core.Interfaces;
 
 namespace Brirera.Desktop.Interfaces
 {

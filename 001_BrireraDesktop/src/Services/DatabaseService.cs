@@ -10,19 +10,16 @@ using System.Linq;
 using QuabeRa.Core.BusinessObjects;
 using QuabeRa.Core.Brirera.Configuration;
 using QuabeRa.Core.Interfaces;
-using QuabeRa.Core.NonPersistent;
-using QuabeRa.Core.Properties;
 using QuabeRa.Core.Singletons;
 using QuabeRa.Data;
 using QuabeRa.Data.Events;
-using QuabeRa.Data.Services;
-using QuabeRa.Security.Helpers;
 using QuabeRa.Utils;
 using QuabeRa.Utils.Events;
 using QuabeRa.Utils.Interfaces;
 using System.IO;
 using DevExpress.Xpo;
 using System.Windows.Forms;
+using Brirera.Desktop.Module.Services;
 
 namespace Brirera.Desktop.Services
 {

@@ -1,6 +1,6 @@
 using System.Windows.Forms;
 
-using QuabeRa.Api;
+using QuabeRa.Api.BusinessObjects;
 using QuabeRa.Api.Sessions;
 using QuabeRa.Core.BusinessObjects;
 

@@ -14,7 +14,6 @@ using QuabeRa.Core.Settings;
 using QuabeRa.Core.Enums;
 using QuabeRa.Core.Helpers.Builders;
 using QuabeRa.Core.Providers;
-using QuabeRa.Core.Utilities;
 
 using DevExpress.Persistent.BaseImpl;
 using QuabeRa.Utils;
@@ -25,10 +24,9 @@ using QuabeRa.Utils.Attributes;
 using QuabeRa.Utils.Interfaces;
 using DevExpress.ExpressApp.Security;
 using Brirera.Desktop.Services;
-using Brirera.Desktop.Providers;
+using Brirera.Desktop.Module.Providers;
 using Brirera.Desktop.Controllers;
 using DevExpress.ExpressApp.Utils;
-using QuabeRa.CodeParser;
 using Brirera.Desktop.Interfaces;
 using IApplication = QuabeRa.Core.Interfaces.IApplication;
 using QuabeRa.Core;
@@ -311,7 +309,7 @@ namespace Brirera.Desktop.Utilities
         {
             // Matches the exact type only, so a subclass of TigerObjectSpaceProvider is not picked
             // and the default provider is used instead.
-            IObjectSpaceProvider provider = Application.ObjectSpaceProviders.FirstOrDefault(c => c.GetType() == typeof(TigerObjectSpaceProvider));
+            IObjectSpaceProvider provider = Application.ObjectSpaceProviders.FirstOrDefault(c => c.GetType() == typeof(BrireraMainObjectSpaceProvider));
 
             if (provider == null)
             {

@@ -2,9 +2,9 @@ using Brirera.Documents.BusinessObjects;
 using Brirera.Documents.Forms;
 using DevExpress.ExpressApp;
 using DevExpress.ExpressApp.Win;
-using TigerSoftware.Core.BusinessObjects.SoftwareObject;
-using TigerSoftware.Core.Interfaces;
-using TigerSoftware.Utils;
+using QuabeRa.Core.BusinessObjects;
+using QuabeRa.Core.Interfaces;
+using QuabeRa.Utils;
 
 namespace Brirera.Documents.Helper
 {

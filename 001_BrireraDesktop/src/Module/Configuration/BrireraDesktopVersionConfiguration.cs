@@ -1,5 +1,5 @@
-using TigerSoftware.Data.Configuration;
-using TigerSoftware.Data.Interfaces;
+using QuabeRa.Data.Configuration;
+using QuabeRa.Data.Interfaces;
 
 namespace Brirera.Desktop.Module.Configuration
 {

@@ -3,7 +3,7 @@ using DevExpress.ExpressApp;
 using DevExpress.ExpressApp.DC;
 using QuabeRa.Data.Interfaces;
 using QuabeRa.Data.Providers;
-using QuabeRa.Utils.Repository;
+using QuabeRa.Utils;
 
 namespace Brirera.Desktop.Module.Providers
 {
@@ -18,7 +18,7 @@ namespace Brirera.Desktop.Module.Providers
         public BrireraMainObjectSpaceProvider(ITypesInfo typesInfo, NonPersistentTypeInfoSource typeInfoSource)
             : base(typesInfo, typeInfoSource)
         {
-            var iApplicaton = TypeRepository.GetItem<QuabeRa.ModuleBase.Interfaces.IApplication>() as IBrireraApplication;
+            var iApplicaton = TypeRepository.GetItem<QuabeRa.Core.Interfaces.IApplication>() as IBrireraApplication;
             // The registered application must implement IBrireraApplication, otherwise the cast yields
             // null and reading Config throws.
             PersistentObjectSpaceProvider = new BrireraPersistentObjectSpaceProvider(new AutoCreateConnectionProvider(iApplicaton.Config));

@@ -125,11 +125,10 @@ namespace Brirera.Desktop.Module.Providers {
 
         /// <summary>
         /// Pending test-store changes are committed before the main commit. They are not rolled
-        /// back if the main commit then fails. testingObjectSpace is not checked for null here,
-        /// unlike in IsTestingType.
+        /// back if the main commit then fails. Without a testing space only the main commit runs.
         /// </summary>
         protected override void OnCommitting(System.ComponentModel.CancelEventArgs args) {
-            if(((IDataObjectSpace)testingObjectSpace).IsModified) {
+            if(testingObjectSpace != null && ((IDataObjectSpace)testingObjectSpace).IsModified) {
                 ((IDataObjectSpace)testingObjectSpace).CommitChanges();           
             }
 

@@ -9,8 +9,8 @@ using QuabeRa.Data.Interfaces;
 using QuabeRa.Data.Providers;
 using QuabeRa.Data.Sessions;
 using QuabeRa.DataBuilder.Interfaces;
-using QuabeRa.ModuleBase.Interfaces;
-using QuabeRa.Utils.Repository;
+using QuabeRa.Core.Interfaces;
+using QuabeRa.Utils;
 
 namespace Brirera.Desktop.Module.Providers {
     public class BrireraPersistentObjectSpaceProvider : DevExpress.ExpressApp.Xpo.XPObjectSpaceProvider, IDataObjectSpaceProvider {

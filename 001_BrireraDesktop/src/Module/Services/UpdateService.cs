@@ -7,15 +7,11 @@ using DevExpress.Xpo;
 
 namespace Brirera.Desktop.Module.Services {
     /// <summary>
-    /// Copies records from SourceSession into the target session given to the base class, and
-    /// propagates deletions.
+    /// Copies records from the source session into the target session, and propagates deletions.
     /// </summary>
     public class UpdateService: CloneHelper {
-        public UpdateService(IDbSession source, IDbSession target): base(target) {
-            SourceSession = source;
+        public UpdateService(Session source, Session target): base(source, target) {
         }
-
-        public IDbSession SourceSession { get; private set; }        
 
         /// <summary>
         /// Copies public instance fields except key fields and four named fields, which keep their

@@ -1,0 +1,8 @@
+using DevExpress.ExpressApp.Model;
+
+namespace Brirera.Desktop.DetailItems
+{
+    public interface IModelBannerItem : IModelViewItem
+    {
+    }
+}
