@@ -1,0 +1,58 @@
+using System;
+using System.IO;
+using Brirera.Desktop.Builder;
+using Brirera.Desktop.Utilities;
+using Mono.Data.Sqlite;
+using QuabeRa.Core.Brirera.Configuration;
+using QuabeRa.Core.Interfaces;
+using QuabeRa.Utils;
+
+namespace Brirera.Tests
+{
+    /// <summary>
+    /// The shipped example software, started once for the whole run the way Program starts it.
+    /// </summary>
+    public static class ExampleSoftware
+    {
+        private static ApplicationUtility application;
+
+        public static string Script => Path.Combine(System.Windows.Forms.Application.StartupPath, "..", "..", "..", "example", "software.sql");
+
+        public static ApplicationUtility Start()
+        {
+            if (application == null)
+            {
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), "brirera-tests-" + Guid.NewGuid().ToString("N")));
+                MakeDataFile(Path.Combine(DesktopConfiguration.UpdateDataDirectory, "ZenbeVo.brirera"));
+                DesktopRepositoryBuilder.MapClasses();
+                TypeRepository.Register<IApplication>(typeof(ApplicationUtility));
+                TypeRepository.Register<IApplicationObjectSpace>(typeof(ApplicationUtility));
+                application = (ApplicationUtility)TypeRepository.GetItem<IApplication>();
+                application.InitializeStartup();
+            }
+            return application;
+        }
+
+        /// <summary>
+        /// Writes the example software into a new data file, then runs the extra SQL given.
+        /// </summary>
+        public static void MakeDataFile(string path, string extraSql = null)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            using (var connection = new SqliteConnection("Data Source=" + path))
+            {
+                connection.Open();
+                foreach (string sql in new[] { File.ReadAllText(Script), extraSql })
+                {
+                    if (sql != null)
+                    {
+                        using (var command = new SqliteCommand(sql, connection))
+                        {
+                            command.ExecuteNonQuery();
+                        }
+                    }
+                }
+            }
+        }
+    }
+}
