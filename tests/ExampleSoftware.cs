@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using System.Runtime.ExceptionServices;
 using Brirera.Desktop.Builder;
 using Brirera.Desktop.Utilities;
+using DevExpress.ExpressApp.Win;
 using Mono.Data.Sqlite;
 using QuabeRa.Core.Brirera.Configuration;
 using QuabeRa.Core.Interfaces;
@@ -34,6 +36,40 @@ namespace Brirera.Tests
         }
 
         /// <summary>
+        /// Starts the program's window (StartApplication) and runs the body on its message loop once the main
+        /// window is up; the main window is then closed, which ends StartApplication.
+        /// </summary>
+        public static void InMainWindow(Action<WinApplication> body)
+        {
+            ApplicationUtility started = Start();
+            Exception error = new InvalidOperationException("The main window did not show.");
+            var timer = new System.Windows.Forms.Timer { Interval = 50 };
+            timer.Tick += delegate
+            {
+                if (started.Application?.MainWindow != null)
+                {
+                    timer.Dispose();
+                    try
+                    {
+                        error = null;
+                        body(started.Application);
+                    }
+                    catch (Exception e)
+                    {
+                        error = e;
+                    }
+                    started.Application.Exit();
+                }
+            };
+            timer.Start();
+            started.StartApplication();
+            if (error != null)
+            {
+                ExceptionDispatchInfo.Capture(error).Throw();
+            }
+        }
+
+        /// <summary>
         /// Writes the example software into a new data file, then runs the extra SQL given.
         /// </summary>
         public static void MakeDataFile(string path, string extraSql = null)
@@ -52,6 +88,19 @@ namespace Brirera.Tests
                         }
                     }
                 }
+            }
+        }
+
+        /// <summary>
+        /// Runs the SQL on a data file (a path as the program writes it) and gives the first value it selects.
+        /// </summary>
+        public static object Sql(string path, string sql)
+        {
+            using (var connection = new SqliteConnection("Data Source=" + path.Replace('\\', '/')))
+            using (var command = new SqliteCommand(sql, connection))
+            {
+                connection.Open();
+                return command.ExecuteScalar();
             }
         }
     }

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Linq;
 using System.Windows.Forms;
 using DevExpress.ExpressApp.Model;
 using DevExpress.ExpressApp.SystemModule;
@@ -11,7 +10,6 @@ using DevExpress.ExpressApp.Updating;
 using DevExpress.ExpressApp.Win.Core.ModelEditor;
 using DevExpress.ExpressApp.Win.SystemModule;
 using DevExpress.ExpressApp.Win.Templates;
-using DevExpress.ExpressApp.Win.Templates.Navigation;
 
 namespace DevExpress.ExpressApp.Win
 {
@@ -279,6 +277,9 @@ namespace DevExpress.ExpressApp.Win
                 }
             };
             loopWatch.Start();
+            // An error in an event handler is shown and the program goes on.
+            System.Windows.Forms.Application.ThreadException -= ShowError;
+            System.Windows.Forms.Application.ThreadException += ShowError;
             try
             {
                 System.Windows.Forms.Application.Run(messageLoop);
@@ -291,11 +292,18 @@ namespace DevExpress.ExpressApp.Win
             }
         }
 
+        private static void ShowError(object sender, System.Threading.ThreadExceptionEventArgs e)
+        {
+            XtraEditors.XtraMessageBox.Show(e.Exception.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+        }
+
         private void ExitMessageLoop()
         {
+            // Once only: each ExitThread posts a quit, and a second one would end the next loop at once.
             if (messageLoop != null)
             {
                 messageLoop.ExitThread();
+                messageLoop = null;
             }
         }
 

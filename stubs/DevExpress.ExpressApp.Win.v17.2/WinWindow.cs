@@ -41,23 +41,26 @@ namespace DevExpress.ExpressApp.Win
                 Form.FormClosing += Form_FormClosing;
                 Form.FormClosed += Form_FormClosed;
             }
+            UpdateCaption(View);
             base.SetTemplate(template);
-            UpdateCaption();
         }
 
+        /// <summary>
+        /// The form takes the view's caption first, so that the view's controllers can change it.
+        /// </summary>
         public override bool SetView(View view, Frame sourceFrame)
         {
             if (View != null)
             {
                 View.CaptionChanged -= View_CaptionChanged;
             }
-            bool result = base.SetView(view, sourceFrame);
-            if (View != null)
+            if (view != null)
             {
-                View.CaptionChanged += View_CaptionChanged;
+                view.CaptionChanged -= View_CaptionChanged;
+                view.CaptionChanged += View_CaptionChanged;
             }
-            UpdateCaption();
-            return result;
+            UpdateCaption(view);
+            return base.SetView(view, sourceFrame);
         }
 
         /// <summary>
@@ -106,13 +109,13 @@ namespace DevExpress.ExpressApp.Win
             return true;
         }
 
-        private void UpdateCaption()
+        private void UpdateCaption(View view)
         {
             if (Form == null || Form.IsDisposed)
             {
                 return;
             }
-            string caption = IsMain ? (Application.Title ?? Application.ApplicationName) : (View != null ? View.Caption : null);
+            string caption = IsMain ? (Application.Title ?? Application.ApplicationName) : (view != null ? view.Caption : null);
             if (!string.IsNullOrEmpty(caption))
             {
                 Form.Text = caption;
@@ -121,7 +124,7 @@ namespace DevExpress.ExpressApp.Win
 
         private void View_CaptionChanged(object sender, EventArgs e)
         {
-            UpdateCaption();
+            UpdateCaption((View)sender);
         }
 
         private void Form_FormClosing(object sender, FormClosingEventArgs e)

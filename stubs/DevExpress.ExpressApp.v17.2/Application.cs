@@ -442,6 +442,7 @@ namespace DevExpress.ExpressApp
                 difference.UserId = UserId;
                 difference.ContextId = ContextId;
                 difference.Xml = model.GetXml();
+                objectSpace.SetModified(difference);
                 objectSpace.CommitChanges();
             }
         }

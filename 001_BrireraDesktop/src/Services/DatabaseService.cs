@@ -235,7 +235,7 @@ namespace Brirera.Desktop.Services
                             }
                             else
                             {
-                                XtraMessageBox.Show("Database restoration was completed successfully");
+                                XtraMessageBox.Show("The backup belongs to another software and was not restored.");
                             }
                         }
 

@@ -168,7 +168,11 @@ namespace Brirera.Desktop.Utilities
             }
 
             // Built after any restore or repair, so the service opens the data file in its final
-            // state.
+            // state; the service of the previous start stops answering events first.
+            if (dataService != null)
+            {
+                dataService.Dispose();
+            }
             dataService = new DatabaseService(DataLocation);
 
             SetFormatOptions();
