@@ -18,6 +18,7 @@ using DevExpress.ExpressApp.Win.Templates.Navigation;
 using NUnit.Framework;
 using QuabeRa.Core.Attributes;
 using QuabeRa.Core.BusinessObjects;
+using QuabeRa.Core.Enums;
 using QuabeRa.Core.Helpers;
 using QuabeRa.Core.Interfaces;
 using QuabeRa.Data.Providers;
@@ -107,6 +108,22 @@ namespace Brirera.Tests
                 Assert.That(SecuritySystem.CurrentUserId, Is.InstanceOf<Guid>());
                 Assert.That(NavigationItems(app).Select(i => i.Caption).Intersect(new[] { "Role", "User", "My Detail" }), Is.Empty);
             });
+        }
+
+        [Test]
+        public void AnEnabledSecurityAddonWithoutItsLicenceStartsWithTheAutomaticLogon()
+        {
+            ExampleSoftware.Start();
+            var security = TypeRepository.GetItem<ISoftware>().Software.Addons.First(a => a.Addon == SoftwareComponent.Security);
+            security.IsEnabled = true;
+            try
+            {
+                ExampleSoftware.InMainWindow(app => Assert.That(SecuritySystem.CurrentUserName, Is.EqualTo("Admin")));
+            }
+            finally
+            {
+                security.IsEnabled = false;
+            }
         }
 
         [Test]

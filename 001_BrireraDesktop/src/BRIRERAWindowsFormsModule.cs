@@ -44,7 +44,8 @@ namespace Brirera.Desktop {
 				if (addon.IsEnabled && addon.Addon != QuabeRa.Core.Enums.SoftwareComponent.NotSelected)
 				{
 					var modules = Brirera.Desktop.Factory.ComponentFactory.GetModules(addon.Addon);
-					foreach (var module in modules)
+					// Add-ons without assemblies of their own give no modules.
+					foreach (var module in modules ?? new System.Collections.Generic.List<System.Reflection.Assembly>())
 					{
 						var types = Brirera.Desktop.Factory.ComponentFactory.GetModuleTypes(module);
 						foreach (var type in types)
