@@ -530,23 +530,9 @@ namespace DevExpress.ExpressApp.Win
         {
             if (!windows.Contains(window))
             {
-                window.Closed += Window_Closed;
-                window.Closing += Window_Closing;
-                windows.Add(window);
-                if (IsExplorer(window))
-                {
-                    Explorers.Add(window);
-                }
-                else
-                {
-                    Inspectors.Add(window);
-                }
-                window.Show();
+                (IsExplorer(window) ? Explorers : Inspectors).Add(window);
             }
-            else
-            {
-                ActivateForm(window.Form);
-            }
+            base.ShowWindow(window);
         }
 
         /// <summary>
@@ -562,22 +548,6 @@ namespace DevExpress.ExpressApp.Win
             Explorers.Remove(window);
             Inspectors.Remove(window);
             base.OnWindowClosed(window);
-        }
-
-        private void Window_Closing(object sender, CancelEventArgs e)
-        {
-            if (!e.Cancel)
-            {
-                OnWindowClosing((WinWindow)sender, e);
-            }
-        }
-
-        private void Window_Closed(object sender, EventArgs e)
-        {
-            WinWindow window = (WinWindow)sender;
-            window.Closed -= Window_Closed;
-            window.Closing -= Window_Closing;
-            OnWindowClosed(window);
         }
     }
 }

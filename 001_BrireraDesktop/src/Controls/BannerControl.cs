@@ -1,6 +1,6 @@
 using System;
 using System.Drawing;
-using System.IO;
+using QuabeRa.Utils.Extensions;
 using System.Windows.Forms;
 using QuabeRa.Core.BusinessObjects;
 
@@ -36,34 +36,13 @@ namespace Brirera.Desktop.Controls
         public void SetBanner(StaticImageObject image)
         {
             Image old = picture.Image;
-            picture.Image = image != null ? ToImage(image.Image) : null;
+            picture.Image = image != null ? image.Image.ToImage() : null;
             imageName = image != null ? image.Name : string.Empty;
             if (old != null)
             {
                 old.Dispose();
             }
             picture.Invalidate();
-        }
-
-        private static Image ToImage(byte[] bytes)
-        {
-            if (bytes == null || bytes.Length == 0)
-            {
-                return null;
-            }
-            try
-            {
-                using (MemoryStream stream = new MemoryStream(bytes))
-                using (Image image = Image.FromStream(stream))
-                {
-                    // A copy, so the picture does not depend on the stream after it is closed.
-                    return new Bitmap(image);
-                }
-            }
-            catch (ArgumentException)
-            {
-                return null;
-            }
         }
     }
 }
