@@ -30,8 +30,8 @@ namespace Brirera.Tests
             {
                 Type type = SoftwareTypeHelper.GetObjectType(form);
                 Assert.That(AvailableTypeRepository.Instance.Types, Does.Contain(type));
-                Assert.That(ExampleSoftware.Sql(application.DataLocation, "SELECT AssemblyName FROM XPObjectType WHERE TypeName = '" + type.FullName + "'"), Is.EqualTo("QuabeRa.Builder.Client.UI"));
-                Assert.That(ExampleSoftware.Sql(application.DataLocation, "SELECT count(*) FROM sqlite_master WHERE name = '" + type.Name + "'"), Is.EqualTo(1));
+                Assert.That(ExampleSoftware.Sql(application.DataLocation, "SELECT AssemblyName FROM XPObjectType WHERE TypeName = @p0", type.FullName), Is.EqualTo("QuabeRa.Builder.Client.UI"));
+                Assert.That(ExampleSoftware.Sql(application.DataLocation, "SELECT count(*) FROM sqlite_master WHERE name = @p0", type.Name), Is.EqualTo(1));
             }
         }
 

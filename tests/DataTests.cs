@@ -68,11 +68,11 @@ namespace Brirera.Tests
                 string modelDifferences = "CREATE TABLE ModelDifference (Oid TEXT PRIMARY KEY, Xml TEXT, GCRecord INTEGER);";
                 string update = Path.Combine(DesktopConfiguration.UpdateDataDirectory, "ZenbeVo.brirera");
                 ExampleSoftware.MakeDataFile(Path.Combine(DesktopConfiguration.StorageDirectory, "TSbuilder_test", "ZenbeVo.brirera"),
-                    modelDifferences + "INSERT INTO ModelDifference VALUES ('" + Id + "901', 'old', NULL);");
-                ExampleSoftware.MakeDataFile(update, modelDifferences + "INSERT INTO ModelDifference VALUES ('" + Id + "902', 'new', NULL);"
+                    modelDifferences + "INSERT INTO ModelDifference VALUES ('6f1c1d2e-0000-4000-8000-000000000901', 'old', NULL);");
+                ExampleSoftware.MakeDataFile(update, modelDifferences + "INSERT INTO ModelDifference VALUES ('6f1c1d2e-0000-4000-8000-000000000902', 'new', NULL);"
                     + "UPDATE FormObject SET GCRecord = 1 WHERE Name = 'Settings';"
-                    + "INSERT INTO FormObject VALUES ('" + Id + "207', NULL, '" + Id + "001', 'Invoice Line', NULL, 0, NULL, 0, NULL);"
-                    + "INSERT INTO FormPropertyObject VALUES ('" + Id + "341', '" + Id + "207', 'Amount', 1, NULL);"
+                    + "INSERT INTO FormObject VALUES ('6f1c1d2e-0000-4000-8000-000000000207', NULL, '6f1c1d2e-0000-4000-8000-000000000001', 'Invoice Line', NULL, 0, NULL, 0, NULL);"
+                    + "INSERT INTO FormPropertyObject VALUES ('6f1c1d2e-0000-4000-8000-000000000341', '6f1c1d2e-0000-4000-8000-000000000207', 'Amount', 1, NULL);"
                     + "UPDATE StaticHyperlinkObject SET Url = 'http://localhost/new';"
                     + "UPDATE SoftwareObject SET SoftwareTitle = 'Shop 2', SoftwareSkin = 'Dark';"
                     + "UPDATE LicenseObject SET LicenseUrl = 'http://localhost/licence', TrialPeriodDays = 30;");
@@ -124,7 +124,7 @@ namespace Brirera.Tests
             var application = ExampleSoftware.Start();
             string backup = Temporary("same.bkp3");
             File.Copy(application.DataLocation, backup);
-            ExampleSoftware.Sql(application.DataLocation, "INSERT INTO Customer (Oid, Name) VALUES ('" + Id + "999', 'After backup')");
+            ExampleSoftware.Sql(application.DataLocation, "INSERT INTO Customer (Oid, Name) VALUES (@p0, 'After backup')", Id + "999");
             Installed(() => Send(c => c.RestoreAction, backup, DialogResult.Yes, DialogResult.OK));
             Assert.That(application.IsDatabaseRestore, Is.True);
 
@@ -141,7 +141,7 @@ namespace Brirera.Tests
             var application = ExampleSoftware.Start();
             string backup = Temporary("other.bkp3");
             File.Copy(application.DataLocation, backup);
-            ExampleSoftware.Sql(backup, "UPDATE SoftwareObject SET Oid = '" + Guid.NewGuid() + "'");
+            ExampleSoftware.Sql(backup, "UPDATE SoftwareObject SET Oid = @p0", Guid.NewGuid().ToString());
             Installed(() => Send(c => c.RestoreAction, backup, DialogResult.Yes, DialogResult.OK));
             Assert.That(XtraMessageBox.Answers, Is.Empty);
             Assert.That(File.Exists(Path.Combine(DesktopConfiguration.UpdateDataDirectory, "backup.bkp3")), Is.False);
@@ -163,7 +163,7 @@ namespace Brirera.Tests
             var application = ExampleSoftware.Start();
             ExampleSoftware.Sql(application.DataLocation, "CREATE TABLE OldForm (Oid TEXT PRIMARY KEY, GCRecord INTEGER);"
                 + "INSERT INTO XPObjectType (TypeName, AssemblyName) VALUES ('QuabeRa.Builder.Client.UI.OldForm', 'QuabeRa.Builder.Client.UI');"
-                + "INSERT INTO Customer (Oid, Name, GCRecord) VALUES ('" + Id + "998', 'Deleted', 1)");
+                + "INSERT INTO Customer (Oid, Name, GCRecord) VALUES ('6f1c1d2e-0000-4000-8000-000000000998', 'Deleted', 1)");
             Installed(() => Send(c => c.RepairAction, null, DialogResult.OK));
             Assert.That(application.IsDatabaseRepair, Is.True);
 

@@ -92,13 +92,18 @@ namespace Brirera.Tests
         }
 
         /// <summary>
-        /// Runs the SQL on a data file (a path as the program writes it) and gives the first value it selects.
+        /// Runs the SQL on a data file (a path as the program writes it) with the values as its parameters @p0, @p1,
+        /// ... and gives the first value it selects.
         /// </summary>
-        public static object Sql(string path, string sql)
+        public static object Sql(string path, string sql, params object[] values)
         {
             using (var connection = new SqliteConnection("Data Source=" + path.Replace('\\', '/')))
             using (var command = new SqliteCommand(sql, connection))
             {
+                for (int i = 0; i < values.Length; i++)
+                {
+                    command.Parameters.AddWithValue("@p" + i, values[i]);
+                }
                 connection.Open();
                 return command.ExecuteScalar();
             }

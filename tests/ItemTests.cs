@@ -78,12 +78,12 @@ namespace Brirera.Tests
             });
         }
 
-        [TestCase("'1.2'", "NULL", "Version 1.2", false)]
-        [TestCase("NULL", "'http://localhost/help'", "Version 1.0", true)]
+        [TestCase("1.2", null, "Version 1.2", false)]
+        [TestCase(null, "http://localhost/help", "Version 1.0", true)]
         public void AboutShowsTitleAndVersionHidesTheLogoAndShowsTheHelpLinkOnlyWithAHelpPath(string version, string help, string shown, bool linkShown)
         {
             string data = ExampleSoftware.Start().DataLocation;
-            ExampleSoftware.Sql(data, "UPDATE SoftwareObject SET SoftwareVersion = " + version + ", HelpFilePath = " + help);
+            ExampleSoftware.Sql(data, "UPDATE SoftwareObject SET SoftwareVersion = @p0, HelpFilePath = @p1", version, help);
             string text = null;
             bool logo = true, link = !linkShown, closedByEscape = false;
             try

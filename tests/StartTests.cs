@@ -82,7 +82,7 @@ namespace Brirera.Tests
         public void EachInterfaceStyleGivesItsWindowKindAndNavigationStyle(DocumentInterface style, Type strategy, UIType uiType, RootGroupsStyle navigation, Type template)
         {
             string data = ExampleSoftware.Start().DataLocation;
-            ExampleSoftware.Sql(data, "UPDATE SoftwareObject SET SoftwareInterface = " + (int)style);
+            ExampleSoftware.Sql(data, "UPDATE SoftwareObject SET SoftwareInterface = @p0", (int)style);
             try
             {
                 ExampleSoftware.InMainWindow(app =>

@@ -456,15 +456,16 @@ namespace DevExpress.Xpo
             }
         }
 
-        public SelectedData ExecuteQuery(string sql)
+        // The values are the parameters @p0, @p1, ... of the SQL.
+        public SelectedData ExecuteQuery(string sql, params object[] values)
         {
-            IEnumerable<object[]> rows = Schema.Read(Connection, sql).Select(r => r.Select(v => v is DBNull ? null : v).ToArray());
+            IEnumerable<object[]> rows = Schema.Read(Connection, sql, values).Select(r => r.Select(v => v is DBNull ? null : v).ToArray());
             return new SelectedData(new SelectStatementResult(rows.Select(r => new SelectStatementResultRow(r)).ToArray()));
         }
 
-        public int ExecuteNonQuery(string sql)
+        public int ExecuteNonQuery(string sql, params object[] values)
         {
-            using (IDbCommand command = Schema.Command(Connection, sql))
+            using (IDbCommand command = Schema.Command(Connection, sql, values))
             {
                 return command.ExecuteNonQuery();
             }

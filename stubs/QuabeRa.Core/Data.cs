@@ -135,7 +135,7 @@ namespace QuabeRa.Data
         {
             foreach (Type type in handedOut)
             {
-                if (Convert.ToInt32(Session.ExecuteQuery("SELECT count(*) FROM sqlite_master WHERE type = 'table' AND name = '" + type.Name + "'").ResultSet[0].Rows[0].Values[0]) > 0)
+                if (Convert.ToInt32(Session.ExecuteQuery("SELECT count(*) FROM sqlite_master WHERE type = 'table' AND name = @p0", type.Name).ResultSet[0].Rows[0].Values[0]) > 0)
                 {
                     Session.ExecuteNonQuery("DELETE FROM [" + type.Name + "] WHERE [GCRecord] IS NOT NULL");
                 }
@@ -363,7 +363,7 @@ namespace QuabeRa.Data
             {
                 string name = table.Replace("]", "").Replace("'", "");
                 session.ExecuteNonQuery("DROP TABLE IF EXISTS [" + name + "]");
-                session.ExecuteNonQuery("DELETE FROM [XPObjectType] WHERE [TypeName] = '" + name + "' OR [TypeName] LIKE '%." + name + "'");
+                session.ExecuteNonQuery("DELETE FROM [XPObjectType] WHERE [TypeName] = @p0 OR [TypeName] LIKE @p1", name, "%." + name);
             }
         }
 
