@@ -49,6 +49,7 @@ namespace DevExpress.ExpressApp
         public event EventHandler<LogonEventArgs> LoggedOn;
         public event EventHandler<LoggingOffEventArgs> LoggingOff;
         public event EventHandler<CreateCustomModelDifferenceStoreEventArgs> CreateCustomUserModelDifferenceStore;
+        public event EventHandler<ObjectSpaceCreatedEventArgs> ObjectSpaceCreated;
 
         public ModuleList Modules { get; } = new ModuleList();
         public IModelApplication Model { get; private set; }
@@ -201,9 +202,17 @@ namespace DevExpress.ExpressApp
         {
         }
 
-        public IObjectSpace CreateObjectSpace() => CreateObjectSpaceCore(null);
+        public IObjectSpace CreateObjectSpace() => CreateObjectSpace(null);
 
-        public IObjectSpace CreateObjectSpace(Type objectType) => CreateObjectSpaceCore(objectType);
+        public IObjectSpace CreateObjectSpace(Type objectType)
+        {
+            IObjectSpace objectSpace = CreateObjectSpaceCore(objectType);
+            if (objectSpace != null)
+            {
+                ObjectSpaceCreated?.Invoke(this, new ObjectSpaceCreatedEventArgs(objectSpace));
+            }
+            return objectSpace;
+        }
 
         // From the first provider whose entity store has the type, else from the first provider.
         protected virtual IObjectSpace CreateObjectSpaceCore(Type objectType)

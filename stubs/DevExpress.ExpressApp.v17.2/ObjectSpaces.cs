@@ -64,6 +64,16 @@ namespace DevExpress.ExpressApp
         public IList Objects { get; set; }
     }
 
+    public class ObjectSpaceCreatedEventArgs : EventArgs
+    {
+        public ObjectSpaceCreatedEventArgs(IObjectSpace objectSpace)
+        {
+            ObjectSpace = objectSpace;
+        }
+
+        public IObjectSpace ObjectSpace { get; }
+    }
+
     // Objects in memory: those it created and those ObjectsGetting handlers supply per type. Its members are virtual,
     // so an object space handing objects on to another store can derive from it.
     public class NonPersistentObjectSpace : IObjectSpace
@@ -81,11 +91,15 @@ namespace DevExpress.ExpressApp
         public event EventHandler Committed;
         public event EventHandler Reloaded;
         public event EventHandler<ObjectsGettingEventArgs> ObjectsGetting;
+        public event EventHandler<CancelEventArgs> Committing;
 
         public ITypesInfo TypesInfo { get; }
         public IEntityStore EntityStore { get; }
         public bool IsDisposed { get; private set; }
         public virtual bool IsModified => modified;
+
+        // The objects created or deleted here since the last commit or rollback.
+        public IList ModifiedObjects => modified ? objects.Concat(deleted).Distinct().ToList() : new List<object>();
 
         public virtual object CreateObject(Type type)
         {
@@ -129,7 +143,11 @@ namespace DevExpress.ExpressApp
         public void CommitChanges()
         {
             CancelEventArgs args = new CancelEventArgs();
-            OnCommitting(args);
+            Committing?.Invoke(this, args);
+            if (!args.Cancel)
+            {
+                OnCommitting(args);
+            }
             if (!args.Cancel)
             {
                 CommitChangesCore();

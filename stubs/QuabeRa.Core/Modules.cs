@@ -1,7 +1,9 @@
 // Stand-in for the QuabeRa modules, registrations, commands and small desktop pieces.
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using DevExpress.ExpressApp;
 using DevExpress.ExpressApp.Actions;
@@ -216,17 +218,45 @@ namespace QuabeRa.Browser.Helper
 namespace QuabeRa.Core.NonPersistent
 {
     /// <summary>
-    /// Supplies the objects of non-persistent classes to object spaces; the framework keeps none
-    /// of its own.
+    /// Keeps the objects of non-persistent classes that the application's object spaces commit and hands them
+    /// to every object space that asks for objects of their class.
     /// </summary>
     public class NonPersistentService
     {
+        private readonly List<object> objects = new List<object>();
+
         public NonPersistentService()
         {
+            XafApplication application = TypeRepository.GetItem<IApplication>().Application;
+            if (application != null)
+            {
+                application.ObjectSpaceCreated += Application_ObjectSpaceCreated;
+            }
+        }
+
+        private void Application_ObjectSpaceCreated(object sender, ObjectSpaceCreatedEventArgs e)
+        {
+            NonPersistentObjectSpace objectSpace = e.ObjectSpace as NonPersistentObjectSpace;
+            if (objectSpace != null)
+            {
+                objectSpace.ObjectsGetting += ObjectsGetting;
+                objectSpace.Committing += delegate
+                {
+                    foreach (object obj in objectSpace.ModifiedObjects)
+                    {
+                        objects.Remove(obj);
+                        if (!objectSpace.IsDeletedObject(obj))
+                        {
+                            objects.Add(obj);
+                        }
+                    }
+                };
+            }
         }
 
         protected virtual void ObjectsGetting(object sender, ObjectsGettingEventArgs e)
         {
+            e.Objects = objects.Where(e.ObjectType.IsInstanceOfType).ToList();
         }
     }
 }
