@@ -117,9 +117,25 @@ namespace DevExpress.ExpressApp.Win
         /// <summary>
         /// The open window that shows the same view (and, for a detail view, the same object).
         /// </summary>
-        protected WinWindow FindWindow(View view)
+        private WinWindow FindWindow(View view)
         {
             return windows.FirstOrDefault(w => !w.IsClosed && w.View != null && IsSameView(w.View, view));
+        }
+
+        /// <summary>
+        /// When an open window already shows the view, that window is brought to the front and the new
+        /// view is disposed.
+        /// </summary>
+        protected bool ActivateShownWindow(View view)
+        {
+            WinWindow existing = FindWindow(view);
+            if (existing == null)
+            {
+                return false;
+            }
+            view.Dispose();
+            ActivateForm(existing.Form);
+            return true;
         }
 
         private static bool IsSameView(View shown, View view)
@@ -390,11 +406,8 @@ namespace DevExpress.ExpressApp.Win
                 source.SetView(parameters.CreatedView);
                 return;
             }
-            WinWindow existing = FindWindow(parameters.CreatedView);
-            if (existing != null)
+            if (ActivateShownWindow(parameters.CreatedView))
             {
-                parameters.CreatedView.Dispose();
-                ActivateForm(existing.Form);
                 return;
             }
             WinWindow child = CreateViewWindow(parameters, TemplateContext.View);
@@ -455,11 +468,8 @@ namespace DevExpress.ExpressApp.Win
                 ShowModal(parameters, showViewSource);
                 return;
             }
-            WinWindow existing = FindWindow(parameters.CreatedView);
-            if (existing != null)
+            if (ActivateShownWindow(parameters.CreatedView))
             {
-                parameters.CreatedView.Dispose();
-                ActivateForm(existing.Form);
                 return;
             }
             ShowWindow(CreateViewWindow(parameters, TemplateContext.View));
@@ -516,11 +526,8 @@ namespace DevExpress.ExpressApp.Win
                 main.SetView(parameters.CreatedView);
                 return;
             }
-            WinWindow existing = FindWindow(parameters.CreatedView);
-            if (existing != null)
+            if (ActivateShownWindow(parameters.CreatedView))
             {
-                parameters.CreatedView.Dispose();
-                ActivateForm(existing.Form);
                 return;
             }
             ShowWindow(CreateViewWindow(parameters, TemplateContext.View));
