@@ -19,6 +19,7 @@ namespace Brirera.Tests
         private LicenseObject license;
         private bool trialShown;
         private bool trialButtonVisible;
+        private bool serialInside;
 
         [SetUp]
         public void Unregistered()
@@ -52,7 +53,7 @@ namespace Brirera.Tests
         {
             XtraMessageBox.Answers.Enqueue(DialogResult.OK);
             Assert.That(CheckPressing("trialButton"), Is.True);
-            Assert.That(trialShown && trialButtonVisible, Is.True);
+            Assert.That(trialShown && trialButtonVisible && serialInside, Is.True);
             Assert.That(license.TrialPeriodDays, Is.EqualTo(2));
             Assert.That(XtraMessageBox.Answers, Is.Empty);
             Assert.That(ExampleSoftware.Sql(ExampleSoftware.Start().DataLocation, "SELECT TrialPeriodDays FROM LicenseObject"), Is.EqualTo(0));
@@ -91,13 +92,13 @@ namespace Brirera.Tests
         {
             license.SerialNumber = "FROM-SERVER";
             Assert.That(CheckPressing("registerButton"), Is.True);
-            // Checked before and after the trial part: two attempts, and at the limit two messages.
-            Assert.That(license.Attempts, Is.EqualTo(2));
+            // One attempt per offline start, and at the limit one message.
+            Assert.That(license.Attempts, Is.EqualTo(1));
             license.Attempts = 10;
             XtraMessageBox.Answers.Enqueue(DialogResult.OK);
             XtraMessageBox.Answers.Enqueue(DialogResult.OK);
             Assert.That(CheckPressing("registerButton"), Is.False);
-            Assert.That(XtraMessageBox.Answers, Is.Empty);
+            Assert.That(XtraMessageBox.Answers.Count, Is.EqualTo(1));
             Assert.That(trialShown, Is.False);
         }
 
@@ -115,7 +116,9 @@ namespace Brirera.Tests
                     timer.Stop();
                     trialShown = true;
                     trialButtonVisible = trial.Controls.Find("trialButton", true)[0].Visible;
-                    trial.Controls.Find("serialText", true)[0].Text = serial;
+                    Control serialText = trial.Controls.Find("serialText", true)[0];
+                    serialInside = serialText.Right <= serialText.Parent.ClientSize.Width;
+                    serialText.Text = serial;
                     ((Button)trial.Controls.Find(button, true)[0]).PerformClick();
                 }
             };

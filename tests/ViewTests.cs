@@ -188,8 +188,10 @@ namespace Brirera.Tests
                     Assert.That(Actions(list), Is.All.EqualTo(designer));
                     // The designer key decides although the form-type key allows them.
                     Assert.That(list.GetController<NewObjectViewController>().NewObjectAction.Active[""], Is.True);
-                    var detail = (DetailView)ShowNew(app, typeof(BusinessObjectWorkflow)).View;
-                    detail.ObjectSpace.Rollback();
+                    WinWindow window = ShowNew(app, typeof(BusinessObjectWorkflow));
+                    var detail = (DetailView)window.View;
+                    // Save and New follows the frame's New action.
+                    Assert.That(Actions(window), Is.EqualTo(new[] { true, designer }));
                     foreach (string name in new[] { "Name", "TargetObjectType" })
                     {
                         Assert.That(((PropertyEditor)detail.FindItem(name)).AllowEdit.ResultValue, Is.EqualTo(designer));

@@ -79,11 +79,13 @@ namespace DevExpress.ExpressApp.Win.SystemModule
 
     /// <summary>
     /// Save, Save and Close (saves, then closes the view and so its window) and Save and New (saves,
-    /// then shows a new object of the same type in the same window). After a save the list views of
-    /// the other windows read their objects again.
+    /// then shows a new object of the same type in the same window; available only while the frame's
+    /// New action is). After a save the list views of the other windows read their objects again.
     /// </summary>
     public class WinModificationsController : ModificationsController
     {
+        private SimpleAction newObjectAction;
+
         public WinModificationsController()
         {
             SaveAndCloseAction = new SimpleAction(this, "SaveAndClose", PredefinedCategory.Edit) { Caption = "Save and Close", ImageName = "MenuBar_SaveAndClose" };
@@ -106,7 +108,24 @@ namespace DevExpress.ExpressApp.Win.SystemModule
             SaveAction.Active.SetItemValue("Persistent", persistent);
             SaveAndCloseAction.Active.SetItemValue("Persistent", persistent);
             SaveAndNewAction.Active.SetItemValue("Persistent", persistent);
+            newObjectAction = Frame.GetController<NewObjectViewController>()?.NewObjectAction;
+            if (newObjectAction != null)
+            {
+                newObjectAction.Active.Changed += NewObjectAction_ActiveChanged;
+                NewObjectAction_ActiveChanged(this, EventArgs.Empty);
+            }
         }
+
+        protected override void OnDeactivated()
+        {
+            if (newObjectAction != null)
+            {
+                newObjectAction.Active.Changed -= NewObjectAction_ActiveChanged;
+            }
+            base.OnDeactivated();
+        }
+
+        private void NewObjectAction_ActiveChanged(object sender, EventArgs e) => SaveAndNewAction.Active.SetItemValue("NewObjectAction", newObjectAction.Active);
 
         protected override void Save(SimpleActionExecuteEventArgs args)
         {

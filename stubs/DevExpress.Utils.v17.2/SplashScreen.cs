@@ -1,4 +1,5 @@
-// Stand-in for the DevExpress SplashScreenManager: shows a small topmost wait form without blocking, and closes it.
+// Stand-in for the DevExpress SplashScreenManager: shows a small wait form without blocking, and closes it; a message
+// box or window shown while it is up comes in front of it.
 using System;
 using System.Drawing;
 using System.Windows.Forms;
@@ -43,7 +44,6 @@ namespace DevExpress.XtraSplashScreen
 
         private static void Display(Form form, Form parentForm)
         {
-            form.TopMost = true;
             form.ShowInTaskbar = false;
             if (parentForm != null && parentForm.Visible)
             {

@@ -25,7 +25,7 @@ namespace Brirera.Desktop.Builder {
                 }
             }
 
-            CheckUpdateReg();
+            bool registrationChecked = CheckUpdateReg();
 
             if (string.IsNullOrEmpty(license.SerialNumber) || license.SerialNumber == "Empty") {
                 var trialForm = new TrialForm();
@@ -78,7 +78,7 @@ namespace Brirera.Desktop.Builder {
                 return false;
             }
 
-            return CheckUpdateReg();
+            return registrationChecked;
         }
 
         private bool CheckUpdateReg() {
