@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using Brirera.Desktop.Module.Services;
 using Brirera.Desktop.Services;
 using DevExpress.ExpressApp.Actions;
+using DevExpress.Xpo;
 using DevExpress.XtraEditors;
 using NUnit.Framework;
 using QuabeRa.Core;
@@ -106,6 +107,26 @@ namespace Brirera.Tests
             Assert.That(ExampleSoftware.Sql(target, "SELECT count(*) FROM StaticTextObject"), Is.EqualTo(1));
             Assert.That(ExampleSoftware.Sql(target, "SELECT count(*) FROM BrowserObject"), Is.EqualTo(0));
             Assert.That(ExampleSoftware.Sql(source, "SELECT count(*) FROM BrowserObject"), Is.EqualTo(0));
+        }
+
+        // A record whose key is a public field, a kind of member the update copies.
+        public class KeyedRecord : XPBaseObject
+        {
+            public KeyedRecord(Session session) : base(session) { }
+            [Key] public int Number;
+            public string Name;
+        }
+
+        [Test]
+        public void AnUpdateCopiesPublicFieldsButKeepsTheKeyFieldsOfTheTarget()
+        {
+            ExampleSoftware.Start();
+            using (UnitOfWork from = DefaultConnectionManager.Instance.GetSession(), to = DefaultConnectionManager.Instance.GetSession())
+            {
+                var copy = (KeyedRecord)new UpdateService(from, to).Clone(new KeyedRecord(from) { Number = 7, Name = "Seven" }, false, false);
+                Assert.That(copy.Session, Is.SameAs(to));
+                Assert.That(new object[] { copy.Number, copy.Name }, Is.EqualTo(new object[] { 0, "Seven" }));
+            }
         }
 
         [Test]

@@ -73,7 +73,16 @@ namespace Brirera.Tests
                 // A form without static items gets none.
                 var orders = (IModelDetailView)app.FindModelView(app.GetDetailViewId(SoftwareTypeHelper.GetObjectType("Sales Order")));
                 Assert.That(orders.Items.OfType<IModelPropertyEditor>().Count(), Is.EqualTo(orders.Items.Count()));
+                // A banner of a form that has no images (any more) is empty.
+                var empty = new DetailBannerItem((IModelBannerItem)view.Model.Items["Banner"], SoftwareTypeHelper.GetObjectType("Sales Order"));
+                empty.CreateControl();
+                Assert.That(((PictureBox)((BannerControl)empty.Control).Controls[0]).Image, Is.Null);
+                empty.Dispose();
+
+                // Closing the view stops the banner's timer.
+                var timer = (Timer)typeof(BannerItem).GetField("bannerTimer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(banner);
                 view.Dispose();
+                Assert.That(timer.Enabled, Is.False);
                 space.Dispose();
             });
         }
@@ -135,7 +144,7 @@ namespace Brirera.Tests
                 application.InitializeStartup(new SoftwareSetting { Datalocation = application.DataLocation, CanCustomize = true });
                 ExampleSoftware.InMainWindow(app =>
                 {
-                    Assert.That(editor(app).Select(a => a.Available), Is.EqualTo(new[] { true, true }));
+                    Assert.That(editor(app).Select(a => a.Available), Is.EqualTo(new[] { true }));
                     var timer = new Timer { Interval = 50 };
                     timer.Tick += delegate
                     {
@@ -161,7 +170,7 @@ namespace Brirera.Tests
                 ExampleSoftware.InMainWindow(app =>
                 {
                     Assert.That(customers(app).Caption, Is.EqualTo("Clients"));
-                    Assert.That(editor(app).Select(a => a.Available), Is.EqualTo(new[] { false, false }));
+                    Assert.That(editor(app).Select(a => a.Available), Is.EqualTo(new[] { false }));
                 });
             }
             finally

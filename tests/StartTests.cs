@@ -4,6 +4,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Brirera.Desktop.Model;
 using Brirera.Desktop.Module.Providers;
 using Brirera.Desktop.Templates;
 using Brirera.Desktop.Utilities;
@@ -124,6 +125,16 @@ namespace Brirera.Tests
             {
                 security.IsEnabled = false;
             }
+        }
+
+        [Test]
+        public void AReportsNavigationGroupWithoutAnInnerReportsItemIsKeptAsItIs()
+        {
+            ExampleSoftware.Start();
+            var root = new ModelRootNavigationItems();
+            root.Items.AddNode<IModelNavigationItem>("Reports").Items.AddNode<IModelNavigationItem>("Sales");
+            new NavigationReportModelGenerator().UpdateNode(root);
+            Assert.That(root.Items["Reports"].Items.Select(i => i.Id), Is.EqualTo(new[] { "Sales" }));
         }
 
         [Test]

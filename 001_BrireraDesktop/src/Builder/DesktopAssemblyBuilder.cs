@@ -60,6 +60,7 @@ namespace Brirera.Desktop.Builder {
             }
             catch (Exception) {
             }
+            Directory.CreateDirectory(dllBuildPath);
 
             var assBuilder = new AssemblyBuilder();
             assBuilder.Namespace = ClassAttributeBuilder.ClientDllName;

@@ -11,9 +11,10 @@ using QuabeRa.Utils;
 namespace Brirera.Desktop.Controllers
 {
     /// <summary>
-    /// Adds a Model Editor action, turned off when the application disallows customization.
+    /// Adds a Model Editor action, turned off when the application disallows customization. Not
+    /// public, so the module does not load it beside ModelEditorController's action of the same ID.
     /// </summary>
-    public class ModelFormController : ViewController
+    internal class ModelFormController : ViewController
     {
         private System.ComponentModel.IContainer components;
 

@@ -61,9 +61,20 @@ namespace Brirera.Desktop.DetailItems
 		protected override object CreateControlCore()
 		{
 			banner = new BannerControl();
-			banner.SetBanner(Images[count]);
-			bannerTimer.Start();
+			// A form without images has no timer either: the banner stays empty.
+			if (Images != null)
+			{
+				banner.SetBanner(Images[count]);
+				bannerTimer.Start();
+			}
 			return banner;
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing && bannerTimer != null)
+				bannerTimer.Dispose();
+			base.Dispose(disposing);
 		}
 	}
 }

@@ -21,7 +21,7 @@ namespace Brirera.Desktop.Model
 			{
 				var parent = oldMdt.Items["Reports"];
 				var addon = TypeRepository.GetItem<ISoftware>().Software.Addons.FirstOrDefault(c => c.Addon == SoftwareComponent.Reports);
-				if (addon != null)
+				if (addon != null && parent != null)
 				{
 					if (QuabeRa.Utils.TypeRepository.GetItem<IVersion>().HasAccess(SoftwareComponent.Reports))
 					{
@@ -31,7 +31,8 @@ namespace Brirera.Desktop.Model
 					}
 				}
 				// The original node is removed whether or not a replacement was made.
-				parent.Remove();
+				if (parent != null)
+					parent.Remove();
 			}
 		}
 	}

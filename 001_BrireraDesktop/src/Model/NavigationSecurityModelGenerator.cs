@@ -33,13 +33,18 @@ namespace Brirera.Desktop.Model
 				{
 					if (TypeRepository.GetItem<IVersion>().HasAccess(SoftwareComponent.Security))
 					{
-						var detailNav = ShowNavigationItemController.GenerateNavigationItem(node.Application, new ViewShortcut(myDetails.View.Id, null), "Security");
-						detailNav.ImageName = "TigerMydetail";
-						detailNav.Caption = "My Detail";
-						// Index 0 puts My Detail first in the Security group.
-						detailNav.Index = 0;
-						ShowNavigationItemController.GenerateNavigationItem(node.Application, new ViewShortcut(role.View.Id, null), "Security");
-						ShowNavigationItemController.GenerateNavigationItem(node.Application, new ViewShortcut(user.View.Id, null), "Security");
+						if (myDetails != null)
+						{
+							var detailNav = ShowNavigationItemController.GenerateNavigationItem(node.Application, new ViewShortcut(myDetails.View.Id, null), "Security");
+							detailNav.ImageName = "TigerMydetail";
+							detailNav.Caption = "My Detail";
+							// Index 0 puts My Detail first in the Security group.
+							detailNav.Index = 0;
+						}
+						if (role != null)
+							ShowNavigationItemController.GenerateNavigationItem(node.Application, new ViewShortcut(role.View.Id, null), "Security");
+						if (user != null)
+							ShowNavigationItemController.GenerateNavigationItem(node.Application, new ViewShortcut(user.View.Id, null), "Security");
 					}
 				}
 				// The originals are removed from Default in every case, so without the add-on they

@@ -224,23 +224,28 @@ namespace Brirera.Desktop.Services
                     if (File.Exists(dialog.FileName))
                     {
                         var connection = TypeRepository.GetItem<IConnection>(dialog.FileName);
-                        using (IObjectSpace objectSpace = connection.GetObjectSpace())
+                        try
                         {
-                            // The backup is accepted only if its software record matches the
-                            // running software's Oid.
-                            if (objectSpace.FindObject<SoftwareObject>(null).Oid == TypeRepository.GetItem<ISoftware>().Software.Oid)
+                            using (IObjectSpace objectSpace = connection.GetObjectSpace())
                             {
-                                File.Copy(dialog.FileName, Path.Combine(DesktopConfiguration.UpdateDataDirectory, "backup.bkp3"), true);
-                                app.RestoreDatabase();
-                            }
-                            else
-                            {
-                                XtraMessageBox.Show("The backup belongs to another software and was not restored.");
+                                // The backup is accepted only if its software record matches the
+                                // running software's Oid; a backup without one is another software's.
+                                if (objectSpace.FindObject<SoftwareObject>(null)?.Oid == TypeRepository.GetItem<ISoftware>().Software.Oid)
+                                {
+                                    File.Copy(dialog.FileName, Path.Combine(DesktopConfiguration.UpdateDataDirectory, "backup.bkp3"), true);
+                                    app.RestoreDatabase();
+                                }
+                                else
+                                {
+                                    XtraMessageBox.Show("The backup belongs to another software and was not restored.");
+                                }
                             }
                         }
-
-                        connection.Close();
-                        connection.Dispose();
+                        finally
+                        {
+                            connection.Close();
+                            connection.Dispose();
+                        }
                     }
                 }
             }

@@ -36,9 +36,9 @@ namespace Brirera.Desktop.Services
             datatools.ExecuteSql(sql);
 
             // The secret columns are widened to 1000 characters so that longer stored secrets fit.
-            sql = "ALTER TABLE [OauthOneAccount] ALTER COLUMN 'ConsumerSecret' VARCHAR(1000);";
+            sql = "ALTER TABLE [OauthOneAccount] ALTER COLUMN [ConsumerSecret] VARCHAR(1000);";
             datatools.ExecuteSql(sql);
-            sql = "ALTER TABLE [OauthAccount] ALTER COLUMN 'ClientSecret' VARCHAR(1000);";
+            sql = "ALTER TABLE [OauthAccount] ALTER COLUMN [ClientSecret] VARCHAR(1000);";
             datatools.ExecuteSql(sql);
 
             // Type names and assembly names are stored separately, so every moved type needs both
@@ -57,11 +57,10 @@ namespace Brirera.Desktop.Services
             datatools.UpdateObjectTypeName("QuabeRa.Word.BusinessObjects.DocumentObject", "QuabeRa.Office.Word.DocumentObject");
             datatools.UpdateObjectTypeName("QuabeRa.Word.BusinessObjects.DocumentPageNote", "QuabeRa.Office.Word.DocumentPageNote");
             datatools.UpdateObjectTypeName("QuabeRa.Word.BusinessObjects.DocumentPageLink", "QuabeRa.Office.Word.DocumentPageLink");
-            // The new name here starts with a space, and the same update is repeated after the
-            // assembly change.
-            datatools.UpdateObjectTypeName("QuabeRa.Word.BusinessObjects.SpellDictionary", " QuabeRa.Office.Spelling.SpellDictionary");
+            // The same update is repeated after the assembly change.
+            datatools.UpdateObjectTypeName("QuabeRa.Word.BusinessObjects.SpellDictionary", "QuabeRa.Office.Spelling.SpellDictionary");
             datatools.UpdateObjectAssemblyType("QuabeRa.Word", "QuabeRa.Office");
-            datatools.UpdateObjectTypeName("QuabeRa.Word.BusinessObjects.SpellDictionary", " QuabeRa.Office.Spelling.SpellDictionary");
+            datatools.UpdateObjectTypeName("QuabeRa.Word.BusinessObjects.SpellDictionary", "QuabeRa.Office.Spelling.SpellDictionary");
 
             datatools.UpdateObjectTypeName("QuabeRa.Pdf.BusinessObjects.PdfDocumentItem", "QuabeRa.Office.Pdf.PdfDocumentItem");
             datatools.UpdateObjectTypeName("QuabeRa.Pdf.BusinessObjects.PdfLink", "QuabeRa.Office.Pdf.PdfLink");
@@ -88,10 +87,8 @@ namespace Brirera.Desktop.Services
             datatools.UpdateObjectTypeName("QuabeRa.Snap.BusinessObjects.SnapDatasourceObject", "QuabeRa.Office.SnapReport.SnapDatasourceObject");
             datatools.UpdateObjectAssemblyType("QuabeRa.Snap", "QuabeRa.Office");
 
-            // The new type name ends with a comma and the next one starts with a space; these
-            // strings are passed to the update exactly as written.
-            datatools.UpdateObjectTypeName("QuabeRa.Dashboards.BusinessObjects.DashboardDefinition", "QuabeRa.Office.Dashboard.DashboardDefinition,");
-            datatools.UpdateObjectTypeName("QuabeRa.Office.Dashboard.TypeWrapper", " QuabeRa.Office.Dashboard");
+            datatools.UpdateObjectTypeName("QuabeRa.Dashboards.BusinessObjects.DashboardDefinition", "QuabeRa.Office.Dashboard.DashboardDefinition");
+            datatools.UpdateObjectTypeName("QuabeRa.Office.Dashboard.TypeWrapper", "QuabeRa.Office.Dashboard.TypeWrapper");
             datatools.UpdateObjectAssemblyType("QuabeRa.Office.Dashboard", "QuabeRa.Office");
 
             datatools.UpdateObjectAssemblyType("QuabeRa.Builder.Client.UI ", "QuabeRa.BusinessObjects");

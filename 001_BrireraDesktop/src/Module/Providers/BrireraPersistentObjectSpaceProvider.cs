@@ -47,7 +47,7 @@ namespace Brirera.Desktop.Module.Providers {
         /// </summary>
         public IDataObjectSpace CreateDataObjectSpace() {
             if(DataLayer == null) {
-                CreateObjectSpace();
+                CreateObjectSpace().Dispose();
             }
 
             if(TypeRepository.GetItem<IApplication>() is IBrireraApplication brireraApplication && brireraApplication.IsTestMode()) {

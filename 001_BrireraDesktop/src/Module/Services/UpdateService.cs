@@ -21,14 +21,14 @@ namespace Brirera.Desktop.Module.Services {
             var cloneFields = clone.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public);
 
             foreach(var fieldInfo in cloneFields) {                
-                if(fieldInfo.Attributes.GetAttribute<KeyAttribute>() == null) {
+                if(fieldInfo.GetCustomAttribute<KeyAttribute>() == null) {
                     if(fieldInfo.Name == "TrialPeriodDays" || fieldInfo.Name == "SoftwareAddOn" || fieldInfo.Name == "CreatedBy" || fieldInfo.Name == "SoftwareSkin") {
                         continue;
                     }
 
-                    // Values judged enumerable are cloned recursively into the target; other
+                    // Values of enumerable field types are cloned recursively into the target; other
                     // values are assigned by reference.
-                    if(fieldInfo.GetType().InheritsOrImplements(typeof(System.Collections.IEnumerable))) {                        
+                    if(fieldInfo.FieldType.InheritsOrImplements(typeof(System.Collections.IEnumerable))) {                        
                         object cloneValue = Clone(fieldInfo.GetValue(original), sync, includeReferences);
                         fieldInfo.SetValue(clone, cloneValue);
 
