@@ -6,11 +6,14 @@ using System.Text;
 using System.Windows.Forms;
 using Brirera.Documents.BusinessObjects;
 using Brirera.Documents.Forms;
+using Brirera.Documents.ViewModels;
 using DevExpress.ExpressApp;
 using DevExpress.ExpressApp.Actions;
 using DevExpress.ExpressApp.SystemModule;
 using DevExpress.Persistent.BaseImpl;
+using DevExpress.XtraDiagram;
 using DevExpress.XtraEditors;
+using DevExpress.XtraPdfViewer;
 using NUnit.Framework;
 using QuabeRa.Utils.Events;
 using ListView = DevExpress.ExpressApp.ListView;
@@ -122,6 +125,29 @@ namespace Brirera.Tests
                 Assert.That(SaveEnabled(pdf), Is.True, "a PDF loaded from a file");
                 Close(pdf);
                 list.Dispose();
+            });
+        }
+
+        [Test]
+        public void AControlGivenBeforeItsDocumentShowsTheDocumentWhenItArrives()
+        {
+            ExampleSoftware.InMainWindow(app =>
+            {
+                IObjectSpace space = app.CreateObjectSpace(DocumentType(app, typeof(BrireraDiagramObject)));
+                var diagram = new DiagramViewModel(space) { DiagramControl = new DiagramControl() };
+                var pdf = new PdfViewModel(space) { ViewerControl = new PdfViewer() };
+                var diagramObject = (BrireraDiagramObject)space.CreateObject(DocumentType(app, typeof(BrireraDiagramObject)));
+                var pdfObject = (BrireraPdfObject)space.CreateObject(DocumentType(app, typeof(BrireraPdfObject)));
+                diagramObject.Content = Diagram;
+                pdfObject.Content = Pdf;
+                diagram.Parameter = diagramObject;
+                pdf.Parameter = pdfObject;
+                MemoryStream shownDiagram = new MemoryStream(), shownPdf = new MemoryStream();
+                diagram.DiagramControl.SaveDocument(shownDiagram);
+                pdf.ViewerControl.SaveDocument(shownPdf);
+                Assert.That(shownDiagram.ToArray(), Is.EqualTo(Diagram));
+                Assert.That(shownPdf.ToArray(), Is.EqualTo(Pdf));
+                space.Dispose();
             });
         }
 

@@ -82,7 +82,7 @@ namespace Brirera.Documents.ViewModels
         {
             // Does nothing until both the stored content and the control exist, so the load
             // happens once the second of them arrives.
-            if (diagramObject.Content != null && diagramControl != null)
+            if (diagramObject != null && diagramObject.Content != null && diagramControl != null)
             {
                 var stream = new MemoryStream(diagramObject.Content);
                 diagramControl.LoadDocument(stream);

@@ -84,7 +84,7 @@ namespace Brirera.Documents.ViewModels
         public void LoadContent()
         {
             // Does nothing until both the stored bytes and the viewer exist.
-            if (pdfObject.Content != null && viewerControl != null)
+            if (pdfObject != null && pdfObject.Content != null && viewerControl != null)
             {
                 var stream = new MemoryStream(pdfObject.Content);
                 viewerControl.LoadDocument(stream);

@@ -63,9 +63,9 @@ namespace Brirera.Documents.ViewModels {
         /// Save diagram data
         /// </summary>
         public override void Save() {
-            //if the design has no name then ask it
-            if (string.IsNullOrEmpty(DiagramData.Name))
-                Edit();
+            //if the design has no name then ask it, and save nothing when that is cancelled
+            if (string.IsNullOrEmpty(DiagramData.Name) && !Edit())
+                return;
             //use memorystream to get the diagram content
             using (var stream = new MemoryStream()) {
                 //save all data of document into the stream
