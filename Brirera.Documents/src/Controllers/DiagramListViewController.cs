@@ -33,7 +33,7 @@ namespace Brirera.Documents.Controllers
             newObjectViewController = Frame.GetController<NewObjectViewController>();
             if (newObjectViewController != null)
             {
-                newObjectViewController.ObjectCreating += DocumentDataController_ObjectCreating;
+                newObjectViewController.ObjectCreating += newObjectViewController_ObjectCreating;
             }
             processCurrentObjectController = Frame.GetController<ListViewProcessCurrentObjectController>();
             if (processCurrentObjectController != null)
@@ -57,7 +57,7 @@ namespace Brirera.Documents.Controllers
             // selections or publisher events.
             if (newObjectViewController != null)
             {
-                newObjectViewController.ObjectCreating -= DocumentDataController_ObjectCreating;
+                newObjectViewController.ObjectCreating -= newObjectViewController_ObjectCreating;
                 newObjectViewController = null;
             }
             if (processCurrentObjectController != null)
@@ -68,7 +68,7 @@ namespace Brirera.Documents.Controllers
             EventPublisher.UnregisterListener(this);
         }
 
-        private void DocumentDataController_ObjectCreating(object sender, ObjectCreatingEventArgs e)
+        private void newObjectViewController_ObjectCreating(object sender, ObjectCreatingEventArgs e)
         {
             // Lookup contexts are skipped so picking a diagram in a lookup still uses the standard
             // behaviour instead of opening the designer.
@@ -77,9 +77,9 @@ namespace Brirera.Documents.Controllers
                 // The new record goes to the designer rather than a detail view; it stays in the
                 // object space that raised the event.
                 e.ShowDetailView = false;
-                var documentData = (BrireraDiagramObject)e.ObjectSpace.CreateObject(e.ObjectType);
-                e.NewObject = documentData;
-                ShowDesigner(documentData, e.ObjectSpace);
+                var diagramObject = (BrireraDiagramObject)e.ObjectSpace.CreateObject(e.ObjectType);
+                e.NewObject = diagramObject;
+                ShowDesigner(diagramObject, e.ObjectSpace);
             }
         }
         void processCurrentObjectController_CustomProcessSelectedItem(object sender, CustomProcessListViewSelectedItemEventArgs e)
@@ -98,9 +98,9 @@ namespace Brirera.Documents.Controllers
             }
         }
 
-        private void ShowDesigner(BrireraDiagramObject documentData, IObjectSpace objectSpace)
+        private void ShowDesigner(BrireraDiagramObject diagramObject, IObjectSpace objectSpace)
         {
-            DiagramHelper.ShowDesigner(objectSpace, documentData, Application);
+            DiagramHelper.ShowDesigner(objectSpace, diagramObject, Application);
         }
 
         public void Handle(SaveObjectEvent message)

@@ -33,7 +33,7 @@ namespace Brirera.Documents.Controllers
             newObjectViewController = Frame.GetController<NewObjectViewController>();
             if (newObjectViewController != null)
             {
-                newObjectViewController.ObjectCreating += DocumentDataController_ObjectCreating;
+                newObjectViewController.ObjectCreating += newObjectViewController_ObjectCreating;
             }
             processCurrentObjectController = Frame.GetController<ListViewProcessCurrentObjectController>();
             if (processCurrentObjectController != null)
@@ -57,7 +57,7 @@ namespace Brirera.Documents.Controllers
             // selections or publisher events.
             if (newObjectViewController != null)
             {
-                newObjectViewController.ObjectCreating -= DocumentDataController_ObjectCreating;
+                newObjectViewController.ObjectCreating -= newObjectViewController_ObjectCreating;
                 newObjectViewController = null;
             }
             if (processCurrentObjectController != null)
@@ -68,7 +68,7 @@ namespace Brirera.Documents.Controllers
             EventPublisher.UnregisterListener(this);
         }
 
-        private void DocumentDataController_ObjectCreating(object sender, ObjectCreatingEventArgs e)
+        private void newObjectViewController_ObjectCreating(object sender, ObjectCreatingEventArgs e)
         {
             // Lookup contexts are skipped so picking a PDF in a lookup still uses the standard
             // behaviour instead of opening the viewer.
@@ -77,9 +77,9 @@ namespace Brirera.Documents.Controllers
                 // The new record goes to the viewer rather than a detail view; it stays in the
                 // object space that raised the event.
                 e.ShowDetailView = false;
-                var documentData = (BrireraPdfObject)e.ObjectSpace.CreateObject(e.ObjectType);
-                e.NewObject = documentData;
-                ShowDesigner(documentData, e.ObjectSpace);
+                var pdfObject = (BrireraPdfObject)e.ObjectSpace.CreateObject(e.ObjectType);
+                e.NewObject = pdfObject;
+                ShowDesigner(pdfObject, e.ObjectSpace);
             }
         }
         void processCurrentObjectController_CustomProcessSelectedItem(object sender, CustomProcessListViewSelectedItemEventArgs e)
@@ -93,14 +93,14 @@ namespace Brirera.Documents.Controllers
                 var space = Application.CreateObjectSpace(typeof(BrireraPdfObject));
                 // The current object belongs to the list's object space, so it is fetched again
                 // into the new space before use.
-                var documentData = (BrireraPdfObject)space.GetObject(View.CurrentObject);
-                ShowDesigner(documentData, space);
+                var pdfObject = (BrireraPdfObject)space.GetObject(View.CurrentObject);
+                ShowDesigner(pdfObject, space);
             }
         }
 
-        private void ShowDesigner(BrireraPdfObject documentData, IObjectSpace objectSpace)
+        private void ShowDesigner(BrireraPdfObject pdfObject, IObjectSpace objectSpace)
         {
-            PdfHelper.ShowDesigner(objectSpace, documentData, Application);
+            PdfHelper.ShowDesigner(objectSpace, pdfObject, Application);
         }
 
         public void Handle(SaveObjectEvent message)

@@ -14,7 +14,7 @@ namespace Brirera.Documents.Forms
     public abstract class DocumentForm : Form
     {
         private readonly ToolStrip toolStrip;
-        private readonly List<Func<bool>> canExecute = new List<Func<bool>>();
+        private readonly List<Func<bool>> canExecuteChecks = new List<Func<bool>>();
         private readonly string documentKind;
 
         protected DocumentForm(string documentKind, Control documentControl)
@@ -31,7 +31,7 @@ namespace Brirera.Documents.Forms
         }
 
         /// <summary>
-        /// The name of the document shown, empty while it has none.
+        /// The name of the document shown, null or empty while it has none.
         /// </summary>
         protected abstract string DocumentName { get; }
 
@@ -45,7 +45,7 @@ namespace Brirera.Documents.Forms
         protected void ClearCommands()
         {
             toolStrip.Items.Clear();
-            canExecute.Clear();
+            canExecuteChecks.Clear();
         }
 
         /// <summary>
@@ -75,7 +75,7 @@ namespace Brirera.Documents.Forms
                 RefreshCommands();
             };
             toolStrip.Items.Add(button);
-            this.canExecute.Add(canExecute);
+            canExecuteChecks.Add(canExecute);
         }
 
         /// <summary>
@@ -88,12 +88,12 @@ namespace Brirera.Documents.Forms
             {
                 return;
             }
-            for (int i = 0; i < canExecute.Count; i++)
+            for (int i = 0; i < canExecuteChecks.Count; i++)
             {
                 bool enabled;
                 try
                 {
-                    enabled = canExecute[i]();
+                    enabled = canExecuteChecks[i]();
                 }
                 catch (Exception)
                 {

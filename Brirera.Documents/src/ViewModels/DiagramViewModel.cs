@@ -125,8 +125,8 @@ namespace Brirera.Documents.ViewModels
             var app = TypeRepository.GetItem<IApplication>().Application;
             // The new object has the same runtime type as the current diagram, including any
             // subclass.
-            var diagramObject = (BrireraDiagramObject)os.CreateObject(DiagramObject.GetType());
-            Brirera.Documents.Helper.DiagramHelper.ShowDesigner(os, diagramObject, app);
+            var newDiagramObject = (BrireraDiagramObject)os.CreateObject(DiagramObject.GetType());
+            Brirera.Documents.Helper.DiagramHelper.ShowDesigner(os, newDiagramObject, app);
         }
         public void Edit()
         {

@@ -130,8 +130,8 @@ namespace Brirera.Documents.ViewModels
             var app = TypeRepository.GetItem<IApplication>().Application;
             // The new object is created in its own object space with the current document's
             // runtime type and gets its own window.
-            var pdfObject = (BrireraPdfObject)os.CreateObject(PdfObject.GetType());
-            Brirera.Documents.Helper.PdfHelper.ShowDesigner(os, pdfObject, app);
+            var newPdfObject = (BrireraPdfObject)os.CreateObject(PdfObject.GetType());
+            Brirera.Documents.Helper.PdfHelper.ShowDesigner(os, newPdfObject, app);
         }
         public void Edit()
         {

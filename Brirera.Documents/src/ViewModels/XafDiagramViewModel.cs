@@ -98,16 +98,16 @@ namespace Brirera.Documents.ViewModels {
         public void New() {
             // Opens the new diagram in its own object space, so saving or discarding it leaves the
             // current one untouched.
-            var obj = TypeRepository.GetItem<IApplicationObjectSpace>().CreateObjectSpace(((object)DiagramData).GetType());
+            var newObjectSpace = TypeRepository.GetItem<IApplicationObjectSpace>().CreateObjectSpace(DiagramData.GetType());
             var app = TypeRepository.GetItem<IApplication>().Application as WinApplication;
-            DiagramHelper.ShowDesigner((BrireraDiagramObject)obj.CreateObject(((object)DiagramData).GetType()), obj, app);
+            DiagramHelper.ShowDesigner((BrireraDiagramObject)newObjectSpace.CreateObject(DiagramData.GetType()), newObjectSpace, app);
         }
 
         /// <summary>
         /// Editing diagram properties
         /// </summary>
         public override bool Edit() {
-            var response = false;
+            var accepted = false;
             var detailView = application.CreateDetailView(objectSpace, DiagramData, false);
             detailView.Caption = DiagramData.Name;
             var showViewParameters = new ShowViewParameters(detailView) {
@@ -119,12 +119,12 @@ namespace Brirera.Documents.ViewModels {
             // The dialog never commits; accepting only edits the object in memory, and Save
             // persists it later.
             dialogController.SaveOnAccept = false;
-            // The modal window blocks in ShowView, so response already holds the user's choice
+            // The modal window blocks in ShowView, so accepted already holds the user's choice
             // when it is returned.
-            dialogController.AcceptAction.Executed += (s, e) => response = true;
+            dialogController.AcceptAction.Executed += (s, e) => accepted = true;
             showViewParameters.Controllers.Add(dialogController);
             application.ShowViewStrategy.ShowView(showViewParameters, new ShowViewSource(null, null));
-            return response;
+            return accepted;
         }
 
         public override bool NeedSave {

@@ -33,7 +33,7 @@ namespace Brirera.Documents.Diagram.Commands
 
         #region public
 
-        public NewCommand(IDiagramViewModel Diagram) : base(Diagram)
+        public NewCommand(IDiagramViewModel diagram) : base(diagram)
         {
         }
 
@@ -78,7 +78,7 @@ namespace Brirera.Documents.Diagram.Commands
 
         #region public
 
-        public OpenCommand(IDiagramViewModel Diagram) : base(Diagram)
+        public OpenCommand(IDiagramViewModel diagram) : base(diagram)
         {
         }
 
@@ -122,7 +122,7 @@ namespace Brirera.Documents.Diagram.Commands
 
         #region public
 
-        public SaveCommand(IDiagramViewModel Diagram) : base(Diagram)
+        public SaveCommand(IDiagramViewModel diagram) : base(diagram)
         {
         }
 
@@ -206,7 +206,7 @@ namespace Brirera.Documents.Diagram.Commands
 
         #region public
 
-        public SaveAsCommand(IDiagramViewModel Diagram) : base(Diagram)
+        public SaveAsCommand(IDiagramViewModel diagram) : base(diagram)
         {
         }
 
@@ -249,7 +249,7 @@ namespace Brirera.Documents.Diagram.Commands
 
         #region public
 
-        public PrintCommand(IDiagramViewModel Diagram) : base(Diagram)
+        public PrintCommand(IDiagramViewModel diagram) : base(diagram)
         {
         }
 

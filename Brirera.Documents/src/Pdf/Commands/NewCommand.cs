@@ -34,7 +34,7 @@ namespace Brirera.Documents.Pdf.Commands
 
         #region public
 
-        public NewCommand(IPdfViewModel Pdf) : base(Pdf)
+        public NewCommand(IPdfViewModel pdf) : base(pdf)
         {
         }
 
@@ -77,7 +77,7 @@ namespace Brirera.Documents.Pdf.Commands
 
         #region public
 
-        public SaveCommand(IPdfViewModel Pdf) : base(Pdf)
+        public SaveCommand(IPdfViewModel pdf) : base(pdf)
         {
         }
 
@@ -120,7 +120,7 @@ namespace Brirera.Documents.Pdf.Commands
 
         #region public
 
-        public EditCommand(IPdfViewModel Pdf) : base(Pdf)
+        public EditCommand(IPdfViewModel pdf) : base(pdf)
         {
         }
 
@@ -160,7 +160,7 @@ namespace Brirera.Documents.Pdf.Commands
 
         #region public
 
-        public SaveAsCommand(IPdfViewModel Pdf) : base(Pdf)
+        public SaveAsCommand(IPdfViewModel pdf) : base(pdf)
         {
         }
 
@@ -203,7 +203,7 @@ namespace Brirera.Documents.Pdf.Commands
 
         #region public
 
-        public DeleteCommand(IPdfViewModel Pdf) : base(Pdf)
+        public DeleteCommand(IPdfViewModel pdf) : base(pdf)
         {
         }
 
