@@ -48,10 +48,6 @@ namespace DevExpress.Utils
         public Color BackColor { get; set; }
         public Font Font { get; set; }
     }
-
-    public class FlyoutPanel : Panel
-    {
-    }
 }
 
 namespace DevExpress.XtraBars.Docking2010.Views.WindowsUI

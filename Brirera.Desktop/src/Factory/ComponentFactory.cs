@@ -22,50 +22,42 @@ namespace Brirera.Desktop.Factory
 		{
 			// Assembly.LoadFile throws when the file is missing, so each requested component's
 			// file must be installed.
-			var SnapModule = Assembly.LoadFile(Path.Combine(Application.StartupPath, InstallationFiles.SnapModule.GetDescription()));
-			return new List<Assembly> { SnapModule };
+			return new List<Assembly> { Assembly.LoadFile(Path.Combine(Application.StartupPath, InstallationFiles.SnapModule.GetDescription())) };
 		}
 
 		private static List<Assembly> GetReportsModule()
 		{
-			var ReportsModule = Assembly.LoadFile(Path.Combine(Application.StartupPath, InstallationFiles.ReportsModule.GetDescription()));
-			return new List<Assembly> { ReportsModule };
+			return new List<Assembly> { Assembly.LoadFile(Path.Combine(Application.StartupPath, InstallationFiles.ReportsModule.GetDescription())) };
 		}
 
 		private static List<Assembly> GetReportsV2Module()
 		{
-			var ReportsV2Module = Assembly.LoadFile(Path.Combine(Application.StartupPath, InstallationFiles.ReportsV2Module.GetDescription()));
-			return new List<Assembly> { ReportsV2Module };
+			return new List<Assembly> { Assembly.LoadFile(Path.Combine(Application.StartupPath, InstallationFiles.ReportsV2Module.GetDescription())) };
 		}
 
 		private static List<Assembly> GetKpiModule()
 		{
-			var KPIModule = Assembly.LoadFile(Path.Combine(Application.StartupPath, InstallationFiles.KPIModule.GetDescription()));
-			return new List<Assembly> { KPIModule };
+			return new List<Assembly> { Assembly.LoadFile(Path.Combine(Application.StartupPath, InstallationFiles.KPIModule.GetDescription())) };
 		}
 
 		private static List<Assembly> GetAuditModule()
 		{
-			var AuditModule = Assembly.LoadFile(Path.Combine(Application.StartupPath, InstallationFiles.AuditTrailModule.GetDescription()));
-			return new List<Assembly> { AuditModule };
+			return new List<Assembly> { Assembly.LoadFile(Path.Combine(Application.StartupPath, InstallationFiles.AuditTrailModule.GetDescription())) };
 		}
 
 		private static List<Assembly> GetStateMachineModule()
 		{
-			var StateMachine = Assembly.LoadFile(Path.Combine(Application.StartupPath, InstallationFiles.StateMachineModule.GetDescription()));
-			return new List<Assembly> { StateMachine };
+			return new List<Assembly> { Assembly.LoadFile(Path.Combine(Application.StartupPath, InstallationFiles.StateMachineModule.GetDescription())) };
 		}
 
 		private static List<Assembly> GetAnalysisModule()
 		{
-			var AnalysisModule = Assembly.LoadFile(Path.Combine(Application.StartupPath, InstallationFiles.AnalysisModule.GetDescription()));
-			return new List<Assembly> { AnalysisModule };
+			return new List<Assembly> { Assembly.LoadFile(Path.Combine(Application.StartupPath, InstallationFiles.AnalysisModule.GetDescription())) };
 		}
 
 		private static List<Assembly> GetDashboardsModule()
 		{
-			var DashboardsModule = Assembly.LoadFile(Path.Combine(Application.StartupPath, InstallationFiles.DashboardModule.GetDescription()));
-			return new List<Assembly> { DashboardsModule };
+			return new List<Assembly> { Assembly.LoadFile(Path.Combine(Application.StartupPath, InstallationFiles.DashboardModule.GetDescription())) };
 		}
 
 		private static List<Assembly> GetAutomationModule()
@@ -76,8 +68,7 @@ namespace Brirera.Desktop.Factory
 			// assembly, which is required.
 			if(File.Exists(automationDesigners))
 				listModules.Add(Assembly.LoadFile(automationDesigners));
-			var ProducerModule = Assembly.LoadFile(Path.Combine(Application.StartupPath, InstallationFiles.BrireraAutomation.GetDescription()));
-			listModules.Add(ProducerModule);
+			listModules.Add(Assembly.LoadFile(Path.Combine(Application.StartupPath, InstallationFiles.BrireraAutomation.GetDescription())));
 			return listModules;
 		}
 

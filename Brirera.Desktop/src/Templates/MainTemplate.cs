@@ -290,9 +290,8 @@ namespace Brirera.Desktop.Templates
             strip.Items.Clear();
             foreach (SimpleAction action in actions.OfType<SimpleAction>().OrderBy(a => (uint)Array.IndexOf(categoryOrder, a.Category)))
             {
-                SimpleAction current = action;
                 ToolStripButton button = new ToolStripButton(action.Caption, NavigationImages.Find(action.ImageName)) { Name = action.Id, ToolTipText = action.ToolTip };
-                button.Click += delegate { current.DoExecute(); };
+                button.Click += delegate { action.DoExecute(); };
                 items[action] = button;
                 strip.Items.Add(button);
                 action.Changed += Action_Changed;

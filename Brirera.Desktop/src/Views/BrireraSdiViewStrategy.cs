@@ -52,7 +52,6 @@ namespace Brirera.Desktop.Views
 		private void ShowFlyoutPanel(MessageOptions options)
 		{
 			DialogResult[] dialogResults = GetDialogResults(options);
-			FlyoutPanel flyoutPanel = new FlyoutPanel();
 			FlyoutAction flyoutAction = new FlyoutAction(dialogResults)
 			{
 				Caption = options.Win.Caption,

@@ -42,7 +42,7 @@ namespace Brirera.Desktop.Module.Providers {
             Guard.ArgumentNotNull(obj, "obj");
             var objType = obj.GetType();
             if(IsTestingType(objType)) {
-                return ((IDataObjectSpace)testingObjectSpace).GetKeyValue(obj);
+                return testingObjectSpace.GetKeyValue(obj);
             }
 
             return base.GetKeyValue(obj);
@@ -52,23 +52,21 @@ namespace Brirera.Desktop.Module.Providers {
 
             var objType = obj.GetType();
             if(IsTestingType(objType)) {
-                return ((IDataObjectSpace)testingObjectSpace).GetKeyValueAsString(obj);
+                return testingObjectSpace.GetKeyValueAsString(obj);
             }
 
             return base.GetKeyValueAsString(obj);
         }
         public override object FindObject(Type objectType, CriteriaOperator criteria, bool inTransaction) {
             if(IsTestingType(objectType)) {
-                return ((IDataObjectSpace)testingObjectSpace).FindObject(objectType, criteria, inTransaction);
+                return testingObjectSpace.FindObject(objectType, criteria, inTransaction);
             }
-
-            var connection = Connection;
 
             return base.FindObject(objectType, criteria, inTransaction);
         }
         public override object CreateObject(Type type) {
             if(IsTestingType(type)) {
-                var testingObject =  ((IDataObjectSpace)testingObjectSpace).CreateObject(type);
+                var testingObject =  testingObjectSpace.CreateObject(type);
                 // A new API-backed test object gets its session from the API service if it has
                 // none yet; a null session from the service leaves the object unchanged.
                 if(testingObject.GetType().InheritsOrImplements(typeof(IApiObject))) {
@@ -90,7 +88,7 @@ namespace Brirera.Desktop.Module.Providers {
         }
         public override System.Collections.IList CreateCollection(Type objectType, CriteriaOperator criteria, System.Collections.Generic.IList<SortProperty> sorting) {
             if(IsTestingType(objectType)) {
-                return ((IDataObjectSpace)testingObjectSpace).CreateCollection(objectType, criteria, sorting);
+                return testingObjectSpace.CreateCollection(objectType, criteria, sorting);
             }
 
             return base.CreateCollection(objectType, criteria, sorting);
@@ -102,14 +100,14 @@ namespace Brirera.Desktop.Module.Providers {
 
            var objType = objectFromDifferentObjectSpace.GetType();
             if(IsTestingType(objType)) {
-                return ((IDataObjectSpace)testingObjectSpace).GetObject(objectFromDifferentObjectSpace);
+                return testingObjectSpace.GetObject(objectFromDifferentObjectSpace);
             }
 
             return base.GetObject(objectFromDifferentObjectSpace);
         }
         public override object GetObjectKey(Type objectType, string objectKeyString) {
             if(IsTestingType(objectType)) {
-                return ((IDataObjectSpace)testingObjectSpace).GetObjectKey(objectType, objectKeyString);
+                return testingObjectSpace.GetObjectKey(objectType, objectKeyString);
             }
 
             return base.GetObjectKey(objectType, objectKeyString);
@@ -117,7 +115,7 @@ namespace Brirera.Desktop.Module.Providers {
 
         public override object GetObjectByKey(Type type, object key) {
             if(IsTestingType(type)) {
-                return ((IDataObjectSpace)testingObjectSpace).GetObjectByKey(type, key);
+                return testingObjectSpace.GetObjectByKey(type, key);
             }
 
             return base.GetObjectByKey(type, key);
@@ -128,15 +126,15 @@ namespace Brirera.Desktop.Module.Providers {
         /// back if the main commit then fails. Without a testing space only the main commit runs.
         /// </summary>
         protected override void OnCommitting(System.ComponentModel.CancelEventArgs args) {
-            if(testingObjectSpace != null && ((IDataObjectSpace)testingObjectSpace).IsModified) {
-                ((IDataObjectSpace)testingObjectSpace).CommitChanges();           
+            if(testingObjectSpace != null && testingObjectSpace.IsModified) {
+                testingObjectSpace.CommitChanges();           
             }
 
             base.OnCommitting(args);
         }
         protected override object CreateObjectCore(Type objectType) {
             if(IsTestingType(objectType)) {
-                return ((IDataObjectSpace)testingObjectSpace).CreateObject(objectType);
+                return testingObjectSpace.CreateObject(objectType);
             }
 
             return base.CreateObjectCore(objectType);
@@ -149,7 +147,7 @@ namespace Brirera.Desktop.Module.Providers {
 
             var objType = obj.GetType();
             if(IsTestingType(objType)) {
-                return ((IDataObjectSpace)testingObjectSpace).IsNewObject(obj);
+                return testingObjectSpace.IsNewObject(obj);
             }
 
             return base.IsNewObject(obj);
@@ -161,7 +159,7 @@ namespace Brirera.Desktop.Module.Providers {
             }
             var objType = obj.GetType();
             if(IsTestingType(objType)) {
-                return ((IDataObjectSpace)testingObjectSpace).IsDeletedObject(obj);
+                return testingObjectSpace.IsDeletedObject(obj);
             }
 
             return base.IsDeletedObject(obj);
@@ -173,7 +171,7 @@ namespace Brirera.Desktop.Module.Providers {
         public override bool IsObjectToSave(object obj) {
             var objType = obj.GetType();
             if(IsTestingType(objType)) {
-                return ((IDataObjectSpace)testingObjectSpace).IsObjectToSave(obj);
+                return testingObjectSpace.IsObjectToSave(obj);
             }
 
             return base.IsObjectToSave(obj);
@@ -183,7 +181,7 @@ namespace Brirera.Desktop.Module.Providers {
 
             var objType = obj.GetType();
             if(IsTestingType(objType)) {
-                return ((IDataObjectSpace)testingObjectSpace).IsObjectToDelete(obj);
+                return testingObjectSpace.IsObjectToDelete(obj);
             }
 
             return base.IsObjectToDelete(obj);
@@ -195,7 +193,7 @@ namespace Brirera.Desktop.Module.Providers {
                 return base.Contains(obj);
             }
 
-            return ((IDataObjectSpace)testingObjectSpace).Contains(obj);
+            return testingObjectSpace.Contains(obj);
         }
 
         /// <summary>
@@ -205,10 +203,7 @@ namespace Brirera.Desktop.Module.Providers {
             if(testingObjectSpace == null) {
                 return false;
             }
-            bool result = false;
-            result =type.ImplementsInterface<IAccount>();
-               
-            return result;
+            return type.ImplementsInterface<IAccount>();
         }
 
         public void RollbackTransactions() {
