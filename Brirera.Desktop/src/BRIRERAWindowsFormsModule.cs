@@ -79,7 +79,7 @@ namespace Brirera.Desktop {
 			else
 				e.Store = new Model.ModelDBStore((XafApplication)sender, typeof(ModelDifference), false, "Win");
 		
-			((HandledEventArgs)e).Handled = true;
+			e.Handled = true;
 		}
 
 		/// <summary>
@@ -91,7 +91,7 @@ namespace Brirera.Desktop {
 			if (SecuritySystem.CurrentUserName == "Admin")
 			{
 				e.Store = new Model.ModelDBStore((XafApplication)sender, typeof(ModelDifference), true, "Win");
-				((HandledEventArgs)e).Handled = true;
+				e.Handled = true;
 			}
 		}
 
@@ -204,16 +204,16 @@ namespace Brirera.Desktop {
 		/// </summary>
 		private void SetModelEditor(DevExpress.ExpressApp.DC.ITypesInfo typesInfo)
 		{
-			var applicationProperties = typesInfo.FindTypeInfo(typeof(DevExpress.ExpressApp.Model.IModelApplication));
+			var applicationTypeInfo = typesInfo.FindTypeInfo(typeof(DevExpress.ExpressApp.Model.IModelApplication));
 
-			applicationProperties.FindMember("BOModel").AddAttribute(new System.ComponentModel.BrowsableAttribute(false));
-			applicationProperties.FindMember("ActionDesign").AddAttribute(new System.ComponentModel.BrowsableAttribute(false));
+			applicationTypeInfo.FindMember("BOModel").AddAttribute(new System.ComponentModel.BrowsableAttribute(false));
+			applicationTypeInfo.FindMember("ActionDesign").AddAttribute(new System.ComponentModel.BrowsableAttribute(false));
 
-			applicationProperties.FindMember("ImageSources").AddAttribute(new System.ComponentModel.BrowsableAttribute(false));
-			applicationProperties.FindMember("ViewItems").AddAttribute(new System.ComponentModel.BrowsableAttribute(false));
-			applicationProperties.FindMember("Options").AddAttribute(new System.ComponentModel.BrowsableAttribute(false));
+			applicationTypeInfo.FindMember("ImageSources").AddAttribute(new System.ComponentModel.BrowsableAttribute(false));
+			applicationTypeInfo.FindMember("ViewItems").AddAttribute(new System.ComponentModel.BrowsableAttribute(false));
+			applicationTypeInfo.FindMember("Options").AddAttribute(new System.ComponentModel.BrowsableAttribute(false));
 
-			applicationProperties.FindMember("Views").AddAttribute(new System.ComponentModel.BrowsableAttribute(false));
+			applicationTypeInfo.FindMember("Views").AddAttribute(new System.ComponentModel.BrowsableAttribute(false));
 			typesInfo.FindTypeInfo(typeof(DevExpress.ExpressApp.SystemModule.IModelApplicationCreatableItems)).FindMember("CreatableItems").AddAttribute(new System.ComponentModel.BrowsableAttribute(false));
 			typesInfo.FindTypeInfo(typeof(DevExpress.ExpressApp.Model.IModelViews)).AddAttribute(new System.ComponentModel.BrowsableAttribute(false));
 		}

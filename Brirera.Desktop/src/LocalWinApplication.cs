@@ -31,7 +31,7 @@ namespace Brirera.Desktop
     /// </summary>
     public class LocalWinApplication : WinApplication, Interfaces.IApplicationModel, ISplashScreen
     {
-        BrireraNonPersistentService nonPersistService;
+        BrireraNonPersistentService nonPersistentService;
         private System.ComponentModel.IContainer components;
         private DevExpress.ExpressApp.SystemModule.SystemModule module1;
         private DevExpress.ExpressApp.Win.SystemModule.SystemWindowsFormsModule module2;
@@ -49,7 +49,7 @@ namespace Brirera.Desktop
             DatabaseUpdateMode = DevExpress.ExpressApp.DatabaseUpdateMode.UpdateDatabaseAlways;
             this.CreateCustomTemplate += LocalWinApplication_CreateCustomTemplate;                        
             CreateCustomObjectSpaceProvider += Application_CreateCustomObjectSpaceProvider;
-            CustomCheckCompatibility += app_CustomCheckCompatibility;          
+            CustomCheckCompatibility += LocalWinApplication_CustomCheckCompatibility;          
         }
       
         protected override void OnSetupComplete()
@@ -65,7 +65,7 @@ namespace Brirera.Desktop
             var client = new BrireraMainObjectSpaceProvider(TypesInfo, null, local);
             e.ObjectSpaceProvider = local;
             e.ObjectSpaceProviders.Add(client);
-            nonPersistService = new BrireraNonPersistentService();
+            nonPersistentService = new BrireraNonPersistentService();
         }
 
         protected override DevExpress.ExpressApp.IObjectSpace CreateObjectSpaceCore(Type objectType)
@@ -73,7 +73,7 @@ namespace Brirera.Desktop
             DevExpress.ExpressApp.IObjectSpace newObjectSpace = null;
             if (objectType != null)
             {
-                // Types marked with ApiClassAttribute always go to the TigerObjectSpaceProvider,
+                // Types marked with ApiClassAttribute always go to the BrireraMainObjectSpaceProvider,
                 // matched by exact runtime type, so a subclass of that provider is not found here.
                 // If none is registered, the fallback below hands back the first provider instead.
                 if (objectType.HasAttribute<ApiClassAttribute>())
@@ -132,19 +132,19 @@ namespace Brirera.Desktop
         {
             var software = TypeRepository.GetItem<ISoftware>().Software;
             var options = (Model.Options as IModelOptionsWin);
-            var navigatio = ((DevExpress.ExpressApp.SystemModule.IModelApplicationNavigationItems)Model).NavigationItems as IModelRootGroupsStyle;
+            var navigationItems = ((DevExpress.ExpressApp.SystemModule.IModelApplicationNavigationItems)Model).NavigationItems as IModelRootGroupsStyle;
             // The configured interface picks the UI type, the root navigation style and the view
             // strategy together. Any value not listed, MultipleTabs among them, falls through to
             // tabbed MDI.
             if (software.SoftwareInterface == QuabeRa.Core.BusinessObjects.SoftwareObject.DocumentInterface.MdiWindowss)
             {
                 options.UIType = DevExpress.ExpressApp.UIType.MultipleWindowSDI;
-                navigatio.RootGroupsStyle = DevExpress.ExpressApp.Win.Templates.Navigation.RootGroupsStyle.Auto;
+                navigationItems.RootGroupsStyle = DevExpress.ExpressApp.Win.Templates.Navigation.RootGroupsStyle.Auto;
                 return new BrireraShowInMultipleWindowStrategy(this);
             } else if (software.SoftwareInterface == QuabeRa.Core.BusinessObjects.SoftwareObject.DocumentInterface.Sdi)
             {
                 options.UIType = DevExpress.ExpressApp.UIType.SingleWindowSDI;
-                navigatio.RootGroupsStyle = DevExpress.ExpressApp.Win.Templates.Navigation.RootGroupsStyle.Auto;
+                navigationItems.RootGroupsStyle = DevExpress.ExpressApp.Win.Templates.Navigation.RootGroupsStyle.Auto;
                 return new BrireraSdiViewStrategy(this);
             } else if (software.SoftwareInterface == QuabeRa.Core.BusinessObjects.SoftwareObject.DocumentInterface.Outlook || software.SoftwareInterface == QuabeRa.Core.BusinessObjects.SoftwareObject.DocumentInterface.Modern)
             {
@@ -152,15 +152,15 @@ namespace Brirera.Desktop
                 // Outlook and Modern differ only in navigation style: a list for Outlook, tabs for
                 // Modern.
                 if (software.SoftwareInterface == QuabeRa.Core.BusinessObjects.SoftwareObject.DocumentInterface.Outlook)
-                    navigatio.RootGroupsStyle = DevExpress.ExpressApp.Win.Templates.Navigation.RootGroupsStyle.List;
+                    navigationItems.RootGroupsStyle = DevExpress.ExpressApp.Win.Templates.Navigation.RootGroupsStyle.List;
                 else
-                    navigatio.RootGroupsStyle = DevExpress.ExpressApp.Win.Templates.Navigation.RootGroupsStyle.Tabs;
+                    navigationItems.RootGroupsStyle = DevExpress.ExpressApp.Win.Templates.Navigation.RootGroupsStyle.Tabs;
                 return new BrireraSdiViewStrategy(this);
             }
             else
             {
                 options.UIType = DevExpress.ExpressApp.UIType.TabbedMDI;
-                navigatio.RootGroupsStyle = DevExpress.ExpressApp.Win.Templates.Navigation.RootGroupsStyle.Auto;
+                navigationItems.RootGroupsStyle = DevExpress.ExpressApp.Win.Templates.Navigation.RootGroupsStyle.Auto;
                 return new BrireraMdiViewStrategy(this,DevExpress.ExpressApp.Win.Templates.MdiMode.Tabbed);
             }
            
@@ -235,10 +235,10 @@ namespace Brirera.Desktop
             {
                 modelDifferenceStore.SaveDifference(((ModelApplicationBase)Model).LastLayer);
             }
-            var prevMsp = ((ModelApplicationBase)Model).CurrentAspectProvider;
+            var previousAspectProvider = ((ModelApplicationBase)Model).CurrentAspectProvider;
             try
             {
-                ((ModelApplicationBase)Model).CurrentAspectProvider = new CurrentAspectProvider(prevMsp.CurrentAspect);
+                ((ModelApplicationBase)Model).CurrentAspectProvider = new CurrentAspectProvider(previousAspectProvider.CurrentAspect);
                 using (var window = CreateModelEditorForm())
                 {
                     window.Text = "Model Editor";
@@ -256,7 +256,7 @@ namespace Brirera.Desktop
             }
             finally
             {
-                ((ModelApplicationBase)Model).CurrentAspectProvider = prevMsp;
+                ((ModelApplicationBase)Model).CurrentAspectProvider = previousAspectProvider;
             }
             try
             {
@@ -295,7 +295,7 @@ namespace Brirera.Desktop
 
                 // The cast only checks that the main window template is a Form; the default wait
                 // form is shown without an owner.
-                var v = (Form)this.MainWindow.Template;
+                _ = (Form)this.MainWindow.Template;
                 SplashScreenManager.ShowDefaultWaitForm(caption, message);
             }
             catch (Exception)
@@ -345,7 +345,7 @@ namespace Brirera.Desktop
         /// <summary>
         /// The compatibility check is always marked handled, so the base check never runs.
         /// </summary>
-        void app_CustomCheckCompatibility(object sender, CustomCheckCompatibilityEventArgs e)
+        void LocalWinApplication_CustomCheckCompatibility(object sender, CustomCheckCompatibilityEventArgs e)
         {
             e.Handled = true;
         }

@@ -48,8 +48,7 @@ namespace Brirera.Desktop.Builder {
                 return Assembly.LoadFrom(filePath);
             }
             CreateAssembly();
-            var asmToLoad = Assembly.LoadFrom(AssemblyPath);
-            return asmToLoad;
+            return Assembly.LoadFrom(AssemblyPath);
         }
 
         private void CreateAssembly() {
@@ -62,25 +61,25 @@ namespace Brirera.Desktop.Builder {
             }
             Directory.CreateDirectory(dllBuildPath);
 
-            var assBuilder = new AssemblyBuilder();
-            assBuilder.Namespace = ClassAttributeBuilder.ClientDllName;
-            assBuilder.AddUsingStatement("DevExpress.ExpressApp");
-            assBuilder.AddUsingStatement("DevExpress.ExpressApp.Model");
-            assBuilder.AddUsingStatement("DevExpress.Persistent.Base");
-            assBuilder.AddUsingStatement("DevExpress.Persistent.BaseImpl");
-            assBuilder.AddUsingStatement("DevExpress.Persistent.Base.General");
-            assBuilder.AddUsingStatement("DevExpress.Xpo");
-            assBuilder.AddUsingStatement("System");
-            assBuilder.AddUsingStatement("System.Collections.Generic");
-            assBuilder.AddUsingStatement("System.Collections.ObjectModel");
-            assBuilder.AddUsingStatement("System.ComponentModel");
-            assBuilder.AddUsingStatement("System.Drawing");
-            assBuilder.AddUsingStatement("QuabeRa.Core.BusinessObjects");
-            assBuilder.AddUsingStatement("Brirera.Documents.BusinessObjects");
-            assBuilder.AddUsingStatement("QuabeRa.Api.BusinessObjects");
+            var assemblyBuilder = new AssemblyBuilder();
+            assemblyBuilder.Namespace = ClassAttributeBuilder.ClientDllName;
+            assemblyBuilder.AddUsingStatement("DevExpress.ExpressApp");
+            assemblyBuilder.AddUsingStatement("DevExpress.ExpressApp.Model");
+            assemblyBuilder.AddUsingStatement("DevExpress.Persistent.Base");
+            assemblyBuilder.AddUsingStatement("DevExpress.Persistent.BaseImpl");
+            assemblyBuilder.AddUsingStatement("DevExpress.Persistent.Base.General");
+            assemblyBuilder.AddUsingStatement("DevExpress.Xpo");
+            assemblyBuilder.AddUsingStatement("System");
+            assemblyBuilder.AddUsingStatement("System.Collections.Generic");
+            assemblyBuilder.AddUsingStatement("System.Collections.ObjectModel");
+            assemblyBuilder.AddUsingStatement("System.ComponentModel");
+            assemblyBuilder.AddUsingStatement("System.Drawing");
+            assemblyBuilder.AddUsingStatement("QuabeRa.Core.BusinessObjects");
+            assemblyBuilder.AddUsingStatement("Brirera.Documents.BusinessObjects");
+            assemblyBuilder.AddUsingStatement("QuabeRa.Api.BusinessObjects");
 
             foreach (FormObject form in software.Forms) {
-                assBuilder.AddClassBuilder(new FormClassBuilder(form));
+                assemblyBuilder.AddClassBuilder(new FormClassBuilder(form));
             }
 
             string xafVersion = "v17.2";
@@ -105,7 +104,7 @@ namespace Brirera.Desktop.Builder {
                                                   "DevExpress.ExpressApp.Validation." + xafVersion + ".dll"));
             referencedAssemblies.Add(Path.Combine(Application.StartupPath, "DevExpress.Xpo." + xafVersion + ".dll"));
 
-            assBuilder.CreateAssembly(referencedAssemblies, "QuabeRa.Builder.Client.UI.dll", dllBuildPath);
+            assemblyBuilder.CreateAssembly(referencedAssemblies, "QuabeRa.Builder.Client.UI.dll", dllBuildPath);
         }
 
         private string GetConcatName(string name) {

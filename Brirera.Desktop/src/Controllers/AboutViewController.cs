@@ -31,26 +31,26 @@ namespace Brirera.Desktop.Controllers
         protected override void OnActivated()
         {
             base.OnActivated();
-            AboutInfo ai = (AboutInfo)View.CurrentObject;
-            if (ai != null)
+            AboutInfo aboutInfo = (AboutInfo)View.CurrentObject;
+            if (aboutInfo != null)
             {
                 // Title and version come from the software record, so the dialog and the AboutInfo
                 // object show the same values.
-                SoftwareObject so = TypeRepository.GetItem<ISoftware>().Software;
+                SoftwareObject software = TypeRepository.GetItem<ISoftware>().Software;
                 // Used when the software record has no version, so the text never ends in a bare
                 // "Version".
                 String version = "Version 1.0";
-                if (!String.IsNullOrEmpty(so.SoftwareVersion))
+                if (!String.IsNullOrEmpty(software.SoftwareVersion))
                 {
-                    version = String.Format("Version {0}", so.SoftwareVersion);
+                    version = String.Format("Version {0}", software.SoftwareVersion);
                 }
                 // The <br> tag is markup, rendered as a line break only where HTML is allowed, as
                 // on the label below.
-                ai.AboutInfoString = String.Format("{0} <br> {1}", so.SoftwareTitle, version);
-                ai.ProductName = so.SoftwareTitle;
+                aboutInfo.AboutInfoString = String.Format("{0} <br> {1}", software.SoftwareTitle, version);
+                aboutInfo.ProductName = software.SoftwareTitle;
                 // Stores the raw version, which may be empty even though the display string falls
                 // back to "Version 1.0".
-                ai.Version = so.SoftwareVersion;
+                aboutInfo.Version = software.SoftwareVersion;
             }
         }
 
@@ -72,33 +72,33 @@ namespace Brirera.Desktop.Controllers
         /// </summary>
         protected override void OnAboutInfoViewControlsCreated(object sender, EventArgs e)
         {
-            SoftwareObject so = TypeRepository.GetItem<ISoftware>().Software;
-            System.Drawing.Font f = TypeRepository.GetItem<ISoftware>().SystemFont;
+            SoftwareObject software = TypeRepository.GetItem<ISoftware>().Software;
+            System.Drawing.Font font = TypeRepository.GetItem<ISoftware>().SystemFont;
             String version = "Version 1.0";
-            if (!String.IsNullOrEmpty(so.SoftwareVersion))
+            if (!String.IsNullOrEmpty(software.SoftwareVersion))
             {
-                version = String.Format("Version {0}", so.SoftwareVersion);
+                version = String.Format("Version {0}", software.SoftwareVersion);
             }
             StaticImageViewItem logoItem = ((DetailView)View).FindItem("Logo") as StaticImageViewItem;
-            LayoutControl lc = View.Control as LayoutControl;
-            if (lc != null)
+            LayoutControl layoutControl = View.Control as LayoutControl;
+            if (layoutControl != null)
             {
                 // The logo is always hidden; logoItem is dereferenced without a null check, so the
                 // view must contain a "Logo" item.
-                lc.HideItem(lc.GetItemByControl((Control)logoItem.Control));
+                layoutControl.HideItem(layoutControl.GetItemByControl((Control)logoItem.Control));
                 // Stops users from rearranging the About layout.
-                lc.AllowCustomization = false;
+                layoutControl.AllowCustomization = false;
             }
 
-            LabelControl lblContainer = ((ViewItem)(((DetailView)View).FindItem("AboutText") as StaticTextViewItem)).Control as LabelControl;
+            LabelControl aboutLabel = ((ViewItem)(((DetailView)View).FindItem("AboutText") as StaticTextViewItem)).Control as LabelControl;
 
-            if (lblContainer != null)
+            if (aboutLabel != null)
             {
                 // Needed so the "<br>" in the text renders as a line break rather than literal
                 // characters.
-                lblContainer.AllowHtmlString = true;
-                lblContainer.Font = f;
-                lblContainer.Text = string.Format("{0} <br> {1}", so.SoftwareTitle, version);
+                aboutLabel.AllowHtmlString = true;
+                aboutLabel.Font = font;
+                aboutLabel.Text = string.Format("{0} <br> {1}", software.SoftwareTitle, version);
             }
 
             HyperlinkItem helpLinkItem = ((DetailView)View).FindItem("HelpHyperlink") as HyperlinkItem;
@@ -106,18 +106,18 @@ namespace Brirera.Desktop.Controllers
             if (helpLinkItem != null)
             {
                 // With no help path the link row is hidden instead of showing an empty link.
-                if (String.IsNullOrEmpty(so.HelpFilePath))
+                if (String.IsNullOrEmpty(software.HelpFilePath))
                 {
-                    lc.HideItem(lc.GetItemByControl((Control)helpLinkItem.Control));
+                    layoutControl.HideItem(layoutControl.GetItemByControl((Control)helpLinkItem.Control));
                 }
                 else
                 {
                     // The model URL is what the link opens; the editor text only sets what is
                     // displayed.
-                    helpLinkItem.Model.Url = so.HelpFilePath;
-                    ((HyperLinkEdit)helpLinkItem.Control).Text = so.HelpFilePath;
+                    helpLinkItem.Model.Url = software.HelpFilePath;
+                    ((HyperLinkEdit)helpLinkItem.Control).Text = software.HelpFilePath;
                     ((HyperLinkEdit)helpLinkItem.Control).BorderStyle = BorderStyles.NoBorder;
-                    ((Control)helpLinkItem.Control).Font = f;
+                    ((Control)helpLinkItem.Control).Font = font;
                 }
 
             }
@@ -126,18 +126,18 @@ namespace Brirera.Desktop.Controllers
 
             if (win != null)
             {
-                PopupForm pf = win.Form as PopupForm;
-                if (pf != null)
+                PopupForm popupForm = win.Form as PopupForm;
+                if (popupForm != null)
                 {
-                    pf.ShowInTaskbar = false;
-                    pf.Text = String.Format("{0} - About", so.SoftwareTitle);
-                    pf.ShowIcon = false;
+                    popupForm.ShowInTaskbar = false;
+                    popupForm.Text = String.Format("{0} - About", software.SoftwareTitle);
+                    popupForm.ShowIcon = false;
                     // KeyPreview lets the form see Escape before the focused control, which
                     // popupForm_KeyDown relies on.
-                    pf.KeyPreview = true;
-                    pf.KeyDown += new KeyEventHandler(popupForm_KeyDown);
+                    popupForm.KeyPreview = true;
+                    popupForm.KeyDown += new KeyEventHandler(popupForm_KeyDown);
                     // Rescales the form after its font and layout changes.
-                    pf.PerformAutoScale();
+                    popupForm.PerformAutoScale();
                 }
             }
         }

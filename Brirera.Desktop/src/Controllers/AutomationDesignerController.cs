@@ -27,24 +27,24 @@ namespace Brirera.Desktop.Controllers
         protected override void OnActivated()
         {
             base.OnActivated();
-            var ti = View.ObjectTypeInfo;
-            if (ti.Name == "BusinessObjectWorkflow" || ti.Name == "ScheduledWorkflow")
+            var typeInfo = View.ObjectTypeInfo;
+            if (typeInfo.Name == "BusinessObjectWorkflow" || typeInfo.Name == "ScheduledWorkflow")
             {
-                bool isTestMode = TypeRepository.GetItem<IApplication>().IsTestMode();
+                bool isDesignerMode = TypeRepository.GetItem<IApplication>().IsTestMode();
                 // Same designer-mode rule as the other workflow controllers: test mode and no
                 // brander.xml.
-                if (isTestMode) isTestMode = !File.Exists(Path.Combine(System.Windows.Forms.Application.StartupPath, "brander.xml"));
+                if (isDesignerMode) isDesignerMode = !File.Exists(Path.Combine(System.Windows.Forms.Application.StartupPath, "brander.xml"));
 
-                if (ti.Name == "BusinessObjectWorkflow")
+                if (typeInfo.Name == "BusinessObjectWorkflow")
                 {
                     // Picks which detail view opens from the list; the designer variant is chosen
                     // only in designer mode.
-                    if (isTestMode) ((DevExpress.ExpressApp.ListView)View).DetailViewId = "BusinessObjectWorkflow_DetailView_Designer";
+                    if (isDesignerMode) ((DevExpress.ExpressApp.ListView)View).DetailViewId = "BusinessObjectWorkflow_DetailView_Designer";
                     else ((DevExpress.ExpressApp.ListView)View).DetailViewId = "BusinessObjectWorkflow_DetailView";
                 }
-                else if (ti.Name == "ScheduledWorkflow")
+                else if (typeInfo.Name == "ScheduledWorkflow")
                 {
-                    if (isTestMode) ((DevExpress.ExpressApp.ListView)View).DetailViewId = "ScheduledWorkflow_DetailView_Designer";
+                    if (isDesignerMode) ((DevExpress.ExpressApp.ListView)View).DetailViewId = "ScheduledWorkflow_DetailView_Designer";
                     else ((DevExpress.ExpressApp.ListView)View).DetailViewId = "ScheduledWorkflow_DetailView";
                 }
             }

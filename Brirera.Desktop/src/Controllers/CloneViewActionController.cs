@@ -23,10 +23,10 @@ namespace Brirera.Desktop.Controllers
             base.OnActivated();
             // Forms are matched by the object type's short name, and the first match wins if there
             // are duplicates.
-            FormObject fo = TypeRepository.GetItem<ISoftware>().Software.Forms.Where(c => c.GetName() == View.ObjectTypeInfo.Name).FirstOrDefault();
-            if (fo != null)
+            FormObject form = TypeRepository.GetItem<ISoftware>().Software.Forms.Where(c => c.GetName() == View.ObjectTypeInfo.Name).FirstOrDefault();
+            if (form != null)
             {
-                Frame.GetController<CloneObjectViewController>().CloneObjectAction.Active.SetItemValue("", IsVisible(fo.FormType));
+                Frame.GetController<CloneObjectViewController>().CloneObjectAction.Active.SetItemValue("", IsVisible(form.FormType));
             }
             else
             {

@@ -20,11 +20,11 @@ namespace Brirera.Desktop.Controllers
         protected override void OnActivated()
         {
             base.OnActivated();
-            FormObject fo = TypeRepository.GetItem<ISoftware>().Software.Forms.Where(c => c.GetName() == View.ObjectTypeInfo.Name).FirstOrDefault();
-            if (fo != null)
+            FormObject form = TypeRepository.GetItem<ISoftware>().Software.Forms.Where(c => c.GetName() == View.ObjectTypeInfo.Name).FirstOrDefault();
+            if (form != null)
             {
                 // Popup views get no Delete; other configured types follow the base rule.
-                Frame.GetController<DeleteObjectsViewController>().DeleteAction.Active.SetItemValue("", IsVisible(fo.FormType));
+                Frame.GetController<DeleteObjectsViewController>().DeleteAction.Active.SetItemValue("", IsVisible(form.FormType));
             }
             else
             {

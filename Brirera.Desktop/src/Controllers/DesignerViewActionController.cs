@@ -22,15 +22,15 @@ namespace Brirera.Desktop.Controllers
         protected override void OnActivated()
         {
             base.OnActivated();
-            var ti = View.ObjectTypeInfo;
-            if (ti.Name == "BusinessObjectWorkflow" || ti.Name == "ScheduledWorkflow")
+            var typeInfo = View.ObjectTypeInfo;
+            if (typeInfo.Name == "BusinessObjectWorkflow" || typeInfo.Name == "ScheduledWorkflow")
             {
-                bool isTestMode = TypeRepository.GetItem<IApplication>().IsTestMode();
+                bool isDesignerMode = TypeRepository.GetItem<IApplication>().IsTestMode();
                 // Designer mode needs test mode and no brander.xml beside the executable; either
                 // missing turns it off.
-                if (isTestMode) isTestMode = !File.Exists(Path.Combine(System.Windows.Forms.Application.StartupPath, "brander.xml"));
+                if (isDesignerMode) isDesignerMode = !File.Exists(Path.Combine(System.Windows.Forms.Application.StartupPath, "brander.xml"));
                 // Outside designer mode all three actions are blocked for workflow types.
-                if (!isTestMode)
+                if (!isDesignerMode)
                 {
                     Frame.GetController<DeleteObjectsViewController>().DeleteAction.Active.SetItemValue(reason, false);
                     Frame.GetController<NewObjectViewController>().NewObjectAction.Active.SetItemValue(reason, false);

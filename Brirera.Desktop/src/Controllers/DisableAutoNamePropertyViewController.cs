@@ -19,12 +19,12 @@ namespace Brirera.Desktop.Controllers
         protected override void OnActivated()
         {
             base.OnActivated();
-            var ti = View.ObjectTypeInfo;
-            if (ti.Name == "BusinessObjectWorkflow" || ti.Name == "ScheduledWorkflow")
+            var typeInfo = View.ObjectTypeInfo;
+            if (typeInfo.Name == "BusinessObjectWorkflow" || typeInfo.Name == "ScheduledWorkflow")
             {
-                bool isTestMode = TypeRepository.GetItem<IApplication>().IsTestMode();
+                bool isDesignerMode = TypeRepository.GetItem<IApplication>().IsTestMode();
                 // Designer mode requires test mode and no brander.xml in the startup folder.
-                if (isTestMode) isTestMode = !File.Exists(Path.Combine(System.Windows.Forms.Application.StartupPath, "brander.xml"));
+                if (isDesignerMode) isDesignerMode = !File.Exists(Path.Combine(System.Windows.Forms.Application.StartupPath, "brander.xml"));
 
                 PropertyEditor nameEditor = View.FindItem("Name") as PropertyEditor;
                 PropertyEditor targetObjectTypeEditor = View.FindItem("TargetObjectType") as PropertyEditor;
@@ -33,10 +33,10 @@ namespace Brirera.Desktop.Controllers
                 String reason = "DisableScriptName";
 
                 // A missing editor is skipped; in designer mode the key is set back to true.
-                if (!isTestMode && nameEditor != null) nameEditor.AllowEdit.SetItemValue(reason, false);
+                if (!isDesignerMode && nameEditor != null) nameEditor.AllowEdit.SetItemValue(reason, false);
                 else if (nameEditor != null) nameEditor.AllowEdit.SetItemValue(reason, true);
 
-                if (!isTestMode && targetObjectTypeEditor != null) targetObjectTypeEditor.AllowEdit.SetItemValue(reason, false);
+                if (!isDesignerMode && targetObjectTypeEditor != null) targetObjectTypeEditor.AllowEdit.SetItemValue(reason, false);
                 else if(targetObjectTypeEditor != null)targetObjectTypeEditor.AllowEdit.SetItemValue(reason, true);
             }
         }

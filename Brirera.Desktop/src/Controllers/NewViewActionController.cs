@@ -20,11 +20,11 @@ namespace Brirera.Desktop.Controllers
         protected override void OnActivated()
         {
             base.OnActivated();
-            FormObject fo = TypeRepository.GetItem<ISoftware>().Software.Forms.Where(c => c.GetName() == View.ObjectTypeInfo.Name).FirstOrDefault();
-            if (fo != null)
+            FormObject form = TypeRepository.GetItem<ISoftware>().Software.Forms.Where(c => c.GetName() == View.ObjectTypeInfo.Name).FirstOrDefault();
+            if (form != null)
             {
                 // Popup views get no New button; other configured types defer to the base rule.
-                Frame.GetController<NewObjectViewController>().NewObjectAction.Active.SetItemValue("", IsVisible(fo.FormType));
+                Frame.GetController<NewObjectViewController>().NewObjectAction.Active.SetItemValue("", IsVisible(form.FormType));
             }
             else
             {

@@ -20,13 +20,13 @@ namespace Brirera.Desktop.Controllers
         protected override void OnActivated()
         {
             base.OnActivated();
-            FormObject fo = TypeRepository.GetItem<ISoftware>().Software.Forms.Where(c => c.GetName() == View.ObjectTypeInfo.Name).FirstOrDefault();
-            if (fo != null)
+            FormObject form = TypeRepository.GetItem<ISoftware>().Software.Forms.Where(c => c.GetName() == View.ObjectTypeInfo.Name).FirstOrDefault();
+            if (form != null)
             {
                 // Both actions share the empty-string key, so a later write under that key
                 // replaces this one.
-                Frame.GetController<WinModificationsController>().SaveAndCloseAction.Active.SetItemValue("", IsVisible(fo.FormType));
-                Frame.GetController<WinModificationsController>().SaveAndNewAction.Active.SetItemValue("", IsVisible(fo.FormType));
+                Frame.GetController<WinModificationsController>().SaveAndCloseAction.Active.SetItemValue("", IsVisible(form.FormType));
+                Frame.GetController<WinModificationsController>().SaveAndNewAction.Active.SetItemValue("", IsVisible(form.FormType));
             }
             else
             {

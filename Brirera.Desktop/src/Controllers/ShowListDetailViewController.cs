@@ -25,14 +25,14 @@ namespace Brirera.Desktop.Controllers
         protected override void OnActivated()
         {
             base.OnActivated();
-            var i = View.ObjectTypeInfo.Type;
+            var objectType = View.ObjectTypeInfo.Type;
             // Only registered types are looked up; others keep their model mode.
-            if (AvailableTypeRepository.Instance.Types.Contains(i))
+            if (AvailableTypeRepository.Instance.Types.Contains(objectType))
             {
-                var fo = SoftwareTypeHelper.GetSoftwareForm(i);
-                if (fo != null)
+                var form = SoftwareTypeHelper.GetSoftwareForm(objectType);
+                if (form != null)
                 {
-                    ((IModelListView)View.Model).MasterDetailMode = fo.ShowListDetail ? MasterDetailMode.ListViewAndDetailView : MasterDetailMode.ListViewOnly;
+                    ((IModelListView)View.Model).MasterDetailMode = form.ShowListDetail ? MasterDetailMode.ListViewAndDetailView : MasterDetailMode.ListViewOnly;
                 }
             }
         }

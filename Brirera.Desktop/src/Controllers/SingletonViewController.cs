@@ -23,19 +23,19 @@ namespace Brirera.Desktop.Controllers {
         protected override void OnActivated() {
             base.OnActivated();
             Frame.GetController<ShowNavigationItemController>().CustomShowNavigationItem +=
-                ViewController1_CustomShowNavigationItem;
+                ShowNavigationItemController_CustomShowNavigationItem;
         }
 
-        private void ViewController1_CustomShowNavigationItem(object sender, CustomShowNavigationItemEventArgs e) {
+        private void ShowNavigationItemController_CustomShowNavigationItem(object sender, CustomShowNavigationItemEventArgs e) {
             if (e.ActionArguments.SelectedChoiceActionItem.Model is IModelNavigationItem)
             {
-                var viewItem1 = e.ActionArguments.SelectedChoiceActionItem.Model as IModelNavigationItem;
-                var dashboard = viewItem1.View as IModelListView;
-                if (dashboard == null) {
+                var navigationItem = e.ActionArguments.SelectedChoiceActionItem.Model as IModelNavigationItem;
+                var listViewModel = navigationItem.View as IModelListView;
+                if (listViewModel == null) {
                     return;
                 }
 
-                Type type = dashboard.ModelClass.TypeInfo.Type;
+                Type type = listViewModel.ModelClass.TypeInfo.Type;
 
                 FormObject softwareForm =
                     TypeRepository.GetItem<ISoftware>().Software.Forms.FirstOrDefault(c => c.GetName() == type.Name);
@@ -61,7 +61,7 @@ namespace Brirera.Desktop.Controllers {
             base.OnDeactivated();
 
             Frame.GetController<ShowNavigationItemController>().CustomShowNavigationItem -=
-                ViewController1_CustomShowNavigationItem;
+                ShowNavigationItemController_CustomShowNavigationItem;
         }
 
         protected override void Dispose(bool disposing) {

@@ -19,7 +19,7 @@ namespace Brirera.Desktop.DetailItems
 		private Timer bannerTimer;
 		private BannerControl banner;
 
-		private int count;
+		private int imageIndex;
 
 		private XPCollection<StaticImageObject> _images;
 
@@ -48,14 +48,14 @@ namespace Brirera.Desktop.DetailItems
 
 		void SetBannerImage()
 		{
-			// count wraps to 0 after the last image; with 3 images it cycles 0, 1, 2, 0.
-			if (count == Images.Count - 1)	
-				count = 0;
+			// imageIndex wraps to 0 after the last image; with 3 images it cycles 0, 1, 2, 0.
+			if (imageIndex == Images.Count - 1)	
+				imageIndex = 0;
 			else 
-				count++;
-			// Ticks before the control is created only advance count.
+				imageIndex++;
+			// Ticks before the control is created only advance imageIndex.
 			if(banner != null)
-				banner.SetBanner(Images[count]);
+				banner.SetBanner(Images[imageIndex]);
 		}
 
 		protected override object CreateControlCore()
@@ -64,7 +64,7 @@ namespace Brirera.Desktop.DetailItems
 			// A form without images has no timer either: the banner stays empty.
 			if (Images != null)
 			{
-				banner.SetBanner(Images[count]);
+				banner.SetBanner(Images[imageIndex]);
 				bannerTimer.Start();
 			}
 			return banner;

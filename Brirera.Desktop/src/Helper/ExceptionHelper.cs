@@ -56,14 +56,13 @@ namespace Brirera.Desktop.Helper
 		{
 			try
 			{
-				var dialogBoxFilter = "Text File|*.txt";
-				using (SaveFileDialog sfd = new SaveFileDialog())
+				using (SaveFileDialog saveFileDialog = new SaveFileDialog())
 				{
-					sfd.Filter = dialogBoxFilter;
+					saveFileDialog.Filter = "Text File|*.txt";
 					// Cancelling or an empty file name writes nothing.
-					if (sfd.ShowDialog() == DialogResult.OK && !string.IsNullOrEmpty(sfd.FileName))
+					if (saveFileDialog.ShowDialog() == DialogResult.OK && !string.IsNullOrEmpty(saveFileDialog.FileName))
 					{
-						QuabeRa.Core.Helpers.ErrorHelper.SaveError(ex, sfd.FileName);
+						QuabeRa.Core.Helpers.ErrorHelper.SaveError(ex, saveFileDialog.FileName);
 					}
 				}
 			}

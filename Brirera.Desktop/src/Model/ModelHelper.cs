@@ -15,16 +15,16 @@ namespace Brirera.Desktop.Model
 		public static FormObject GetFormView(string viewName)
 		{
 			int lastIndex = viewName.LastIndexOf("_");
-			var before = "";
+			var formName = "";
 			// With no underscore after position 0 the prefix stays empty and null is returned.
 			if(lastIndex > 0)
-				before = viewName.Substring(0, lastIndex);
-			if (!string.IsNullOrEmpty(before))
+				formName = viewName.Substring(0, lastIndex);
+			if (!string.IsNullOrEmpty(formName))
 			{
 				var software = TypeRepository.GetItem<ISoftware>().Software;
 				foreach (FormObject item in software.Forms)
 				{
-					if (item.Name.Replace(" ", "") == before)
+					if (item.Name.Replace(" ", "") == formName)
 						return item;
 				}
 			}

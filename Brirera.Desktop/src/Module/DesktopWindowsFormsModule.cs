@@ -146,15 +146,15 @@ namespace Brirera.Desktop.Module {
             var ownerProperty = e.Type.GetProperty("OwnerID");
             if(ownerProperty != null) {
                 string userName = SecuritySystem.CurrentUserName;
-                Guid iD = (Guid)SecuritySystem.CurrentUserId;
+                Guid userId = (Guid)SecuritySystem.CurrentUserId;
                 if(userName == "Admin") {
                     e.Criteria = DevExpress.Data.Filtering.CriteriaOperator.Parse(
-                        string.Format("OwnerID is null || OwnerID == '{0}'", iD.ToString())
+                        string.Format("OwnerID is null || OwnerID == '{0}'", userId.ToString())
                         );
 
                 } else {
                     e.Criteria = DevExpress.Data.Filtering.CriteriaOperator.Parse(
-                        string.Format("OwnerID == '{0}'", iD.ToString())
+                        string.Format("OwnerID == '{0}'", userId.ToString())
                         );
                 }
             }

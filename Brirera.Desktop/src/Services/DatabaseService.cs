@@ -29,7 +29,7 @@ namespace Brirera.Desktop.Services
     /// </summary>
     public class DatabaseService : IDisposable, IEventListener<DatabaseBackupEvent>, IEventListener<DatabaseRepairEvent>, IEventListener<DatabaseRestoreEvent>
     {
-        private DesktopConfiguration client;
+        private DesktopConfiguration configuration;
         /// <summary>
         /// A file with this name in the update directory is what signals that an update is
         /// available.
@@ -40,7 +40,7 @@ namespace Brirera.Desktop.Services
         private IConnection sourceConnection;
         private Session targetSession;
         private Session sourceSession;
-        private UpdateService service;
+        private UpdateService updateService;
 
         #region Constructors
 
@@ -50,7 +50,7 @@ namespace Brirera.Desktop.Services
         /// </summary>
         public DatabaseService()
         {
-            client = DesktopConfiguration.GetLocalConfigFile();
+            configuration = DesktopConfiguration.GetLocalConfigFile();
             dataPath = Path.Combine(DataDirectory, "ZenbeVo.brirera");
             InitializeDatabase();
             InitializeService(dataPath);
@@ -87,7 +87,7 @@ namespace Brirera.Desktop.Services
         {
             get
             {
-                return String.Format(@"{0}\TSbuilder_{1}", DesktopConfiguration.StorageDirectory, client.SoftwareID);
+                return String.Format(@"{0}\TSbuilder_{1}", DesktopConfiguration.StorageDirectory, configuration.SoftwareID);
             }
         }
 
@@ -109,7 +109,7 @@ namespace Brirera.Desktop.Services
                 sourceConnection = TypeRepository.GetItem<IConnection>(updatePath);
                 sourceSession = sourceConnection.GetUnitOfWork();
                 targetSession = DefaultConnectionManager.Instance.GetSession();
-                service = new UpdateService(sourceSession, targetSession);
+                updateService = new UpdateService(sourceSession, targetSession);
 
                 UpdateSoftwareData();
             }
@@ -117,7 +117,7 @@ namespace Brirera.Desktop.Services
 
 
         /// <summary>
-        /// Depends on UpdateSoftware having run first, because service is null until then.
+        /// Depends on UpdateSoftware having run first, because updateService is null until then.
         /// </summary>
         public void UpdateModule(QuabeRa.Data.Interfaces.IUpdateModuleDataService module)
         {
@@ -126,7 +126,7 @@ namespace Brirera.Desktop.Services
                 return;
             }
 
-            module.UpdateDatabase(service);
+            module.UpdateDatabase(updateService);
         }
 
         public static void DeleteUpdateDatabase()
@@ -319,35 +319,35 @@ namespace Brirera.Desktop.Services
         {
             try
             {
-                var s = DefaultConnectionManager.Instance.GetSession();
-                var service = TypeRepository.GetItem<IDatabaseTools>();
-                service.DropTables(dataPath, "");
+                var session = DefaultConnectionManager.Instance.GetSession();
+                var databaseTools = TypeRepository.GetItem<IDatabaseTools>();
+                databaseTools.DropTables(dataPath, "");
 
-                SelectedData data = s.ExecuteQuery("Select TypeName from XPObjectType WHERE AssemblyName = 'QuabeRa.Builder.Client.UI'");
-                XPCollection<FormObject> forms = new XPCollection<FormObject>(s);
+                SelectedData data = session.ExecuteQuery("Select TypeName from XPObjectType WHERE AssemblyName = 'QuabeRa.Builder.Client.UI'");
+                XPCollection<FormObject> forms = new XPCollection<FormObject>(session);
                 List<string> orphans = new List<string>();
 
-                foreach (var item in data.ResultSet[0].Rows)
+                foreach (var row in data.ResultSet[0].Rows)
                 {
                     // Keeps the type name after the last dot, for example "A.B.Customer" gives
                     // "Customer"; with no dot the whole name is kept.
-                    int index = item.Values[0].ToString().LastIndexOf(".") + 1;
-                    string objectName = item.Values[0].ToString().Substring(index);
+                    int index = row.Values[0].ToString().LastIndexOf(".") + 1;
+                    string typeName = row.Values[0].ToString().Substring(index);
 
                     // Form names are compared with their spaces removed, so the form "Sales Order"
                     // matches the type SalesOrder.
-                    if (!forms.Any(c => c.Name.Replace(" ", "") == objectName))
+                    if (!forms.Any(c => c.Name.Replace(" ", "") == typeName))
                     {
-                        orphans.Add(objectName);
+                        orphans.Add(typeName);
                     }
                 }
 
                 if (orphans.Count > 0)
                 {
-                    service.DropTables(dataPath, "", orphans);
+                    databaseTools.DropTables(dataPath, "", orphans);
                 }
 
-                service.PurgeDeletedRecords(s);
+                databaseTools.PurgeDeletedRecords(session);
                 XtraMessageBox.Show("Database was repaired successfully.");
             }
             catch (Exception ex)
@@ -368,7 +368,7 @@ namespace Brirera.Desktop.Services
         /// </summary>
         private void InitializeDatabase()
         {
-            string oldDataPath = String.Format(@"{0}\TSbuilder_{1}", DesktopConfiguration.OldStorageDirectory, client.SoftwareID);
+            string oldDataPath = String.Format(@"{0}\TSbuilder_{1}", DesktopConfiguration.OldStorageDirectory, configuration.SoftwareID);
             oldDataPath = Path.Combine(oldDataPath, "ZenbeVo.tsb");
 
             if (!Directory.Exists(DataDirectory))
@@ -434,28 +434,28 @@ namespace Brirera.Desktop.Services
                 return;
             }
 
-            service.SyncDeletedObjects(typeof(FormObject));
-            service.SyncDeletedObjects(typeof(StaticHyperlinkObject));
-            service.SyncDeletedObjects(typeof(StaticImageObject));
-            service.SyncDeletedObjects(typeof(StaticTextObject));
-            service.SyncDeletedObjects(typeof(BrowserObject));
-            service.SyncDeletedObjects(typeof(FormPropertyObject));
-            service.SyncDeletedObjects(typeof(FormPropertyItemObject));
-            service.SyncDeletedObjects(typeof(FormPropertyRuleObject));
-            service.SyncDeletedObjects(typeof(FormRelationObject));
-            service.SyncDeletedObjects(typeof(SoftwareAddonObject));
-            service.SyncDeletedObjects(typeof(ModelDifference));
+            updateService.SyncDeletedObjects(typeof(FormObject));
+            updateService.SyncDeletedObjects(typeof(StaticHyperlinkObject));
+            updateService.SyncDeletedObjects(typeof(StaticImageObject));
+            updateService.SyncDeletedObjects(typeof(StaticTextObject));
+            updateService.SyncDeletedObjects(typeof(BrowserObject));
+            updateService.SyncDeletedObjects(typeof(FormPropertyObject));
+            updateService.SyncDeletedObjects(typeof(FormPropertyItemObject));
+            updateService.SyncDeletedObjects(typeof(FormPropertyRuleObject));
+            updateService.SyncDeletedObjects(typeof(FormRelationObject));
+            updateService.SyncDeletedObjects(typeof(SoftwareAddonObject));
+            updateService.SyncDeletedObjects(typeof(ModelDifference));
 
             //  Build Software Specific Information
             SoftwareObject sourceSoftware = sourceSession.FindObject<SoftwareObject>(null);
             // Children are cloned below and added to their parents, each saved after it is
             // attached.
-            SoftwareObject targetSoftware = (SoftwareObject)service.Clone(sourceSoftware, true, false);
+            SoftwareObject targetSoftware = (SoftwareObject)updateService.Clone(sourceSoftware, true, false);
 
             //  Software Addons
             foreach (SoftwareAddonObject sourceAddon in sourceSoftware.Addons)
             {
-                SoftwareAddonObject targetAddon = (SoftwareAddonObject)service.Clone(sourceAddon, true, false);
+                SoftwareAddonObject targetAddon = (SoftwareAddonObject)updateService.Clone(sourceAddon, true, false);
                 targetSoftware.Addons.Add(targetAddon);
                 targetAddon.Save();
             }
@@ -463,18 +463,18 @@ namespace Brirera.Desktop.Services
             //  Forms
             foreach (FormObject sourceForm in sourceSoftware.Forms)
             {
-                FormObject targetForm = (FormObject)service.Clone(sourceForm, true, false);
+                FormObject targetForm = (FormObject)updateService.Clone(sourceForm, true, false);
 
                 //  Form Properties
                foreach (FormPropertyObject sourceProperty in sourceForm.Properties)
                 {
-                    FormPropertyObject targetProperty = (FormPropertyObject)service.Clone(sourceProperty, true, false);
+                    FormPropertyObject targetProperty = (FormPropertyObject)updateService.Clone(sourceProperty, true, false);
                     targetForm.Properties.Add(targetProperty);
 
                     //  Form Property Rules
                     foreach (FormPropertyRuleObject sourceRule in sourceProperty.Rules)
                     {
-                        FormPropertyRuleObject targetRule = (FormPropertyRuleObject)service.Clone(sourceRule, true, false);
+                        FormPropertyRuleObject targetRule = (FormPropertyRuleObject)updateService.Clone(sourceRule, true, false);
                         targetProperty.Rules.Add(targetRule);
                         targetRule.Save();
                     }
@@ -482,7 +482,7 @@ namespace Brirera.Desktop.Services
                     //  Form Property Item
                     foreach (FormPropertyItemObject sourcePropertyItem in sourceProperty.PropertyItems)
                     {
-                        FormPropertyItemObject targetPropertyItem = (FormPropertyItemObject)service.Clone(sourcePropertyItem, true, false);
+                        FormPropertyItemObject targetPropertyItem = (FormPropertyItemObject)updateService.Clone(sourcePropertyItem, true, false);
                         targetProperty.PropertyItems.Add(targetPropertyItem);
                         targetPropertyItem.Save();
                     }
@@ -493,7 +493,7 @@ namespace Brirera.Desktop.Services
                 //  Static Images
                 foreach (StaticImageObject sourceImage in sourceForm.StaticImages)
                 {
-                    StaticImageObject targetImage = (StaticImageObject)service.Clone(sourceImage, true, false);
+                    StaticImageObject targetImage = (StaticImageObject)updateService.Clone(sourceImage, true, false);
                     targetForm.StaticImages.Add(targetImage);
                     targetImage.Save();
                 }
@@ -501,7 +501,7 @@ namespace Brirera.Desktop.Services
                 //  Static Hyperlinks
                 foreach (StaticHyperlinkObject sourceHyperlink in sourceForm.Hyperlinks)
                 {
-                    StaticHyperlinkObject targetHyperlink = (StaticHyperlinkObject)service.Clone(sourceHyperlink, true, false);
+                    StaticHyperlinkObject targetHyperlink = (StaticHyperlinkObject)updateService.Clone(sourceHyperlink, true, false);
                     targetForm.Hyperlinks.Add(targetHyperlink);
                     targetHyperlink.Save();
                 }
@@ -509,7 +509,7 @@ namespace Brirera.Desktop.Services
                 //  Static Texts
                 foreach (StaticTextObject sourceText in sourceForm.StaticTexts)
                 {
-                    StaticTextObject targetText = (StaticTextObject)service.Clone(sourceText, true, false);
+                    StaticTextObject targetText = (StaticTextObject)updateService.Clone(sourceText, true, false);
                     targetForm.StaticTexts.Add(targetText);
                     targetText.Save();
                 }
@@ -517,7 +517,7 @@ namespace Brirera.Desktop.Services
                 // Static Browser Items
                 foreach (BrowserObject sourceItem in sourceForm.Browser)
                 {
-                    BrowserObject targetItem = (BrowserObject)service.Clone(sourceItem, true, false);
+                    BrowserObject targetItem = (BrowserObject)updateService.Clone(sourceItem, true, false);
                     targetForm.Browser.Add(targetItem);
                     targetItem.Save();
                 }
@@ -531,7 +531,7 @@ namespace Brirera.Desktop.Services
             //  Form Relationships
             foreach (FormRelationObject relationship in sourceSoftware.FormRelations)
             {
-                FormRelationObject targetRelationship = (FormRelationObject)service.Clone(relationship, true, false);
+                FormRelationObject targetRelationship = (FormRelationObject)updateService.Clone(relationship, true, false);
                 targetSoftware.FormRelations.Add(targetRelationship);
                 targetRelationship.Save();
             }
@@ -553,15 +553,15 @@ namespace Brirera.Desktop.Services
 
             // All target model differences are deleted and replaced by the source set, so layouts
             // come entirely from the update.
-            XPCollection<ModelDifference> migration = new XPCollection<ModelDifference>(service.Target, true);
-            service.Target.Delete(migration);
+            XPCollection<ModelDifference> targetDifferences = new XPCollection<ModelDifference>(updateService.Target, true);
+            updateService.Target.Delete(targetDifferences);
 
-            foreach (ModelDifference modelDiff in new XPCollection<ModelDifference>(service.Source, true))
+            foreach (ModelDifference modelDiff in new XPCollection<ModelDifference>(updateService.Source, true))
             {
-                ((ModelDifference)service.Clone(modelDiff, false, true)).Save();
+                ((ModelDifference)updateService.Clone(modelDiff, false, true)).Save();
             }
             // A single commit at the end writes all cloned objects in the target session.
-            service.Target.CommitTransaction();
+            updateService.Target.CommitTransaction();
         }
 
         #endregion

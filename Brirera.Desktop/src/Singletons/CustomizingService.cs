@@ -12,7 +12,7 @@ namespace Brirera.Desktop.Singletons
 	{
 		private static CustomizingService instance;
 
-		private List<Type> disableTypes;
+		private List<Type> disabledTypes;
 
 		public static CustomizingService Instance
 		{
@@ -25,12 +25,12 @@ namespace Brirera.Desktop.Singletons
 
 		public CustomizingService()
 		{
-			disableTypes = new List<Type>();
+			disabledTypes = new List<Type>();
 		}
 
 		public void DisableCustomization(Type type)
 		{
-			disableTypes.Add(type);
+			disabledTypes.Add(type);
 		}
 
 		/// <summary>
@@ -39,7 +39,7 @@ namespace Brirera.Desktop.Singletons
 		/// </summary>
 		public bool CanCustomize(Type type)
 		{
-			if (disableTypes.Contains(type)) return false;
+			if (disabledTypes.Contains(type)) return false;
 			if (File.Exists(Path.Combine(Application.StartupPath, "desktop.xml"))) return false;
 			return true;
 		}

@@ -58,7 +58,7 @@ namespace Brirera.Desktop.Utilities
             {
                 if (instance == null)
                 {
-                    instance = new ApplicationUtility();;
+                    instance = new ApplicationUtility();
                 }
                 return instance;
             }
@@ -208,9 +208,9 @@ namespace Brirera.Desktop.Utilities
             StartApplication(Application);
         }
 
-        private void StartApplication(XafApplication app)
+        private void StartApplication(XafApplication application)
         {
-            Application = (WinApplication)app;
+            Application = (WinApplication)application;
             // The connection must be assigned before Setup, which builds the object space
             // providers from it.
             Application.Connection = DefaultConnectionManager.Instance.Connection.GetConnection();
@@ -259,14 +259,14 @@ namespace Brirera.Desktop.Utilities
 
         public MessageOptions GetMessageOptions(string message, string caption)
         {
-            MessageOptions returnValue = new MessageOptions();
-            returnValue.Win.Caption = caption;
-            returnValue.Message = message;
-            returnValue.Win.Type = WinMessageType.Toast;
-            returnValue.Type = InformationType.Info;
+            MessageOptions options = new MessageOptions();
+            options.Win.Caption = caption;
+            options.Message = message;
+            options.Win.Type = WinMessageType.Toast;
+            options.Type = InformationType.Info;
             // Duration is in milliseconds, so the toast shows for 5 seconds.
-            returnValue.Duration = 5000;
-            return returnValue;
+            options.Duration = 5000;
+            return options;
         }
 
         public void SetStatusMessage(string message)
@@ -303,7 +303,7 @@ namespace Brirera.Desktop.Utilities
 
         #endregion Methods (interface)
 
-        #region Implementation of Interafce
+        #region Implementation of Interface
         public System.Collections.Generic.IList<IObjectSpaceProvider> ObjectSpaceProviders
         {
             get { return Application.ObjectSpaceProviders; }
@@ -311,7 +311,7 @@ namespace Brirera.Desktop.Utilities
 
         public IObjectSpace CreateObjectSpace()
         {
-            // Matches the exact type only, so a subclass of TigerObjectSpaceProvider is not picked
+            // Matches the exact type only, so a subclass of BrireraMainObjectSpaceProvider is not picked
             // and the default provider is used instead.
             IObjectSpaceProvider provider = Application.ObjectSpaceProviders.FirstOrDefault(c => c.GetType() == typeof(BrireraMainObjectSpaceProvider));
 
@@ -332,7 +332,7 @@ namespace Brirera.Desktop.Utilities
 
         public void RepairDatabase()
         {
-            // The parameterless InitializeStartup purges deleted records when this flag is set, so
+            // The restart repairs the data file and purges deleted records when this flag is set, so
             // the flag must be set before closing.
             IsDatabaseRepair = true;
             Close();

@@ -48,8 +48,8 @@ namespace Brirera.Desktop.Module.ConnectionManager
                 return true;
             else
             {
-                var iCustomizingService = QuabeRa.Utils.Repository.TypeRepository.GetItem<ICustomizingService>();
-                return iCustomizingService.CanCustomize() && LocalDatabaseCheckHelper.StoreInLocalDatabase(objectType);
+                var customizingService = QuabeRa.Utils.Repository.TypeRepository.GetItem<ICustomizingService>();
+                return customizingService.CanCustomize() && LocalDatabaseCheckHelper.StoreInLocalDatabase(objectType);
             }
         }
 

@@ -26,14 +26,14 @@ namespace Brirera.Desktop.Module.Controllers
 
         private void Frame_TemplateChanged(object sender, EventArgs e)
         {
-            ((ISupportStoreSettings)Frame.Template).SettingsReloaded += new EventHandler(MaximizeMainWindowController_SettingsReloaded);
+            ((ISupportStoreSettings)Frame.Template).SettingsReloaded += new EventHandler(Template_SettingsReloaded);
         }
 
         /// <summary>
         /// The sender is cast to Form, so this assumes the template raising SettingsReloaded is a
         /// Form.
         /// </summary>
-        private void MaximizeMainWindowController_SettingsReloaded(object sender, EventArgs e)
+        private void Template_SettingsReloaded(object sender, EventArgs e)
         {
             ((Form)sender).WindowState = FormWindowState.Normal;
         }
@@ -45,7 +45,7 @@ namespace Brirera.Desktop.Module.Controllers
             // still exists.
             if (Frame.Template != null)
             {
-                ((ISupportStoreSettings)Frame.Template).SettingsReloaded -= new EventHandler(MaximizeMainWindowController_SettingsReloaded);
+                ((ISupportStoreSettings)Frame.Template).SettingsReloaded -= new EventHandler(Template_SettingsReloaded);
             }
             Frame.TemplateChanged -= Frame_TemplateChanged;
         }

@@ -18,10 +18,10 @@ namespace Brirera.Desktop.Module.Providers
         public BrireraMainObjectSpaceProvider(ITypesInfo typesInfo, NonPersistentTypeInfoSource typeInfoSource)
             : base(typesInfo, typeInfoSource)
         {
-            var iApplicaton = TypeRepository.GetItem<QuabeRa.Core.Interfaces.IApplication>() as IBrireraApplication;
+            var brireraApplication = TypeRepository.GetItem<QuabeRa.Core.Interfaces.IApplication>() as IBrireraApplication;
             // The registered application must implement IBrireraApplication, otherwise the cast yields
             // null and reading Config throws.
-            PersistentObjectSpaceProvider = new BrireraPersistentObjectSpaceProvider(new AutoCreateConnectionProvider(iApplicaton.Config));
+            PersistentObjectSpaceProvider = new BrireraPersistentObjectSpaceProvider(new AutoCreateConnectionProvider(brireraApplication.Config));
         }
 
         public BrireraMainObjectSpaceProvider(ITypesInfo typesInfo, NonPersistentTypeInfoSource typeInfoSource, IDataObjectSpaceProvider persistentObjectSpaceProvider)
