@@ -16,23 +16,23 @@ namespace Brirera.Desktop.Model
 		{
 			// The inner "Reports" item is rebuilt only when the Reports add-on is present and
 			// licensed.
-			var oldMdt = ((IModelRootNavigationItems)node).Items["Reports"];
-			if (oldMdt != null)
+			var reportsGroup = ((IModelRootNavigationItems)node).Items["Reports"];
+			if (reportsGroup != null)
 			{
-				var parent = oldMdt.Items["Reports"];
+				var reportsItem = reportsGroup.Items["Reports"];
 				var addon = TypeRepository.GetItem<ISoftware>().Software.Addons.FirstOrDefault(c => c.Addon == SoftwareComponent.Reports);
-				if (addon != null && parent != null)
+				if (addon != null && reportsItem != null)
 				{
 					if (QuabeRa.Utils.TypeRepository.GetItem<IVersion>().HasAccess(SoftwareComponent.Reports))
 					{
 						// The new item points at the same view and sits under the "Reports" group.
-						var dashboardNavigationItem = ShowNavigationItemController.GenerateNavigationItem(node.Application, new ViewShortcut(parent.View.Id, null), "Reports");
-						dashboardNavigationItem.ImageName = "TigerReportObject";
+						var reportsNavigationItem = ShowNavigationItemController.GenerateNavigationItem(node.Application, new ViewShortcut(reportsItem.View.Id, null), "Reports");
+						reportsNavigationItem.ImageName = "TigerReportObject";
 					}
 				}
 				// The original node is removed whether or not a replacement was made.
-				if (parent != null)
-					parent.Remove();
+				if (reportsItem != null)
+					reportsItem.Remove();
 			}
 		}
 	}

@@ -22,12 +22,12 @@ namespace Brirera.Desktop.Model
 		{
 			// Moves My Details, roles and users from Default into a Security group only when the
 			// Security add-on is present and licensed.
-			var oldMdt = ((IModelRootNavigationItems)node).Items["Default"];
-			if (oldMdt != null)
+			var defaultGroup = ((IModelRootNavigationItems)node).Items["Default"];
+			if (defaultGroup != null)
 			{
-				var myDetails = oldMdt.Items["MyDetails"];
-				var role = oldMdt.Items["Role_ListView"];
-				var user = oldMdt.Items["User_ListView"];
+				var myDetails = defaultGroup.Items["MyDetails"];
+				var role = defaultGroup.Items["Role_ListView"];
+				var user = defaultGroup.Items["User_ListView"];
 				var addon = TypeRepository.GetItem<ISoftware>().Software.Addons.FirstOrDefault(c => c.Addon == SoftwareComponent.Security);
 				if (addon != null)
 				{
@@ -35,11 +35,11 @@ namespace Brirera.Desktop.Model
 					{
 						if (myDetails != null)
 						{
-							var detailNav = ShowNavigationItemController.GenerateNavigationItem(node.Application, new ViewShortcut(myDetails.View.Id, null), "Security");
-							detailNav.ImageName = "TigerMydetail";
-							detailNav.Caption = "My Detail";
+							var myDetailNavigationItem = ShowNavigationItemController.GenerateNavigationItem(node.Application, new ViewShortcut(myDetails.View.Id, null), "Security");
+							myDetailNavigationItem.ImageName = "TigerMydetail";
+							myDetailNavigationItem.Caption = "My Detail";
 							// Index 0 puts My Detail first in the Security group.
-							detailNav.Index = 0;
+							myDetailNavigationItem.Index = 0;
 						}
 						if (role != null)
 							ShowNavigationItemController.GenerateNavigationItem(node.Application, new ViewShortcut(role.View.Id, null), "Security");
